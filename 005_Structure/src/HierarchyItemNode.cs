@@ -1,0 +1,6 @@
+namespace Structure
+{
+    public class HierarchyItemNode : BasicFilesObject
+	{
+	}
+}

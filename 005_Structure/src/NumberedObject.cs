@@ -1,0 +1,9 @@
+namespace Structure
+{
+    [System.Serializable]
+	public class NumberedObject
+	{
+		public int SortNo;
+		public object Content;
+	}
+}
