@@ -1,4 +1,4 @@
-using Structure.Helper;
+using static Structure.Helper;
 using Structure.LUMsearchManufFeatures;
 using StructureEnums;
 using System;

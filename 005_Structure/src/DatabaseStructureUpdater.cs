@@ -161,14 +161,14 @@ namespace Structure
 
         private void DeserializeTemplateDatabaseToFile(string pathToTemplateDatabase)
         {
-            File.WriteAllBytes(pathToTemplateDatabase, FileResource.TemplateDatabase);
+            System.IO.File.WriteAllBytes(pathToTemplateDatabase, FileResource.TemplateDatabase);
         }
 
         private void DeleteTemplateDatabase(string pathToTemplateDatabase)
         {
             try
             {
-                File.Delete(pathToTemplateDatabase);
+                System.IO.File.Delete(pathToTemplateDatabase);
             }
             catch (Exception e)
             {

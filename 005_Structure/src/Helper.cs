@@ -13,7 +13,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Drawing;
 using System.Drawing.Imaging;
-using Dial.Dialux.LuminaireDataTools;
+using Dial.Dialux.LuminaireData.LuminaireDataTools;
 using System.Runtime.InteropServices;
 using Dial.Dialux.UnifiedLuminaireData;
 using System.Drawing.Drawing2D;
@@ -2318,11 +2318,11 @@ namespace Structure
 
             foreach (Geometry geo in luminaire.Geometries)
             {
-                if (geo.NodeSubType == (int)NodeSubType.PreviewImage)
+                if (geo.NodeSubType == (int)StructureEnums.NodeSubType.PreviewImage)
                 {
                     foreach (File file in geo.Files)
                     {
-                        if (file.FileCategory == (int)FileCategory.Mesh)
+                        if (file.FileCategory == (int)StructureEnums.FileCategory.Mesh)
                         {
                             if (!ledFlag)
                             {

@@ -1,5 +1,5 @@
 using CSpectrumUtilities;
-using Dial.Dialux.LuminaireDataTools;
+using Dial.Dialux.LuminaireData.LuminaireDataTools;
 using Dial.Dialux.M3DToolBox;
 using Dial.Dialux.UnifiedLuminaireData;
 using System;
@@ -608,7 +608,7 @@ namespace Structure
 			if (!UseM3DToolBox)
 				return leoValues;
 
-			IM3DDescr3 modelParser = new M3DDescr(); // Provides capability to read an M3D file.
+			IM3DDescr3 modelParser = (IM3DDescr3)new M3DDescr(); // Provides capability to read an M3D file.
 			object modelFileContent = m3DFile.BinaryContent;
 			modelParser.LoadSafeArray(ref modelFileContent);
 

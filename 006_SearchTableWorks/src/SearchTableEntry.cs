@@ -37,64 +37,64 @@ namespace SearchTableWorks
             m_IdValue = idValue;
             }
 
-        public SearchTableEntry(int id,
-                                int langId,
-                                SearchTableWorksEnums.ProductParts part,
-                                SearchTableWorksEnums.SearchCategories cat,
-                                string value, double? numValue, int? idValue,
-                                int parentId)
-            : this(id, langId, part, cat, value, parentId)
+        public SearchTableEntry(int articleNodeId,
+                                int languageId,
+                                SearchTableWorksEnums.ProductParts productPart,
+                                SearchTableWorksEnums.SearchCategories searchCategory,
+                                string value, double? selConAdress, int? lampCatID,
+                                int lampId)
+            : this(articleNodeId, languageId, productPart, searchCategory, value, lampId)
             {
-            m_NumericValue = numValue;
-            m_IdValue = idValue;
+            m_NumericValue = selConAdress;
+            m_IdValue = lampCatID;
             }
 
 
-        public SearchTableEntry(int id,
-                                int langId,
-                                SearchTableWorksEnums.ProductParts part,
-                                SearchTableWorksEnums.SearchCategories cat,
+        public SearchTableEntry(int articleNodeId,
+                                int languageId,
+                                SearchTableWorksEnums.ProductParts productPart,
+                                SearchTableWorksEnums.SearchCategories searchCategory,
                                 string value,
-                                int parentId)
-            : this(id, langId, part, cat, value, null, null)
+                                int lampId)
+            : this(articleNodeId, languageId, productPart, searchCategory, value, null, null)
             {
-            ParentId = parentId;
+            ParentId = lampId;
             }
 
 
-        public SearchTableEntry(int id,
-                                int langId,
-                                SearchTableWorksEnums.ProductParts part,
-                                SearchTableWorksEnums.SearchCategories cat,
+        public SearchTableEntry(int articleNodeId,
+                                int languageId,
+                                SearchTableWorksEnums.ProductParts productPart,
+                                SearchTableWorksEnums.SearchCategories searchCategory,
                                 double? value,
-                                int parentId)
-            : this(id, langId, part, cat, null, value, null)
+                                int lampId)
+            : this(articleNodeId, languageId, productPart, searchCategory, null, value, null)
             {
-            ParentId = parentId;
+            ParentId = lampId;
             }
 
 
-        public SearchTableEntry(int id,
-                                int langId,
-                                SearchTableWorksEnums.ProductParts part,
-                                SearchTableWorksEnums.SearchCategories cat,
+        public SearchTableEntry(int articleNodeId,
+                                int languageId,
+                                SearchTableWorksEnums.ProductParts productPart,
+                                SearchTableWorksEnums.SearchCategories searchCategory,
                                 int? value,
-                                int parentId)
-            : this(id, langId, part, cat, null, null, value)
+                                int lampId)
+            : this(articleNodeId, languageId, productPart, searchCategory, null, null, value)
             {
-            ParentId = parentId;
+            ParentId = lampId;
             }
 
 
-        public SearchTableEntry(int id,
-                                int langId,
-                                SearchTableWorksEnums.ProductParts part,
-                                SearchTableWorksEnums.SearchCategories cat,
+        public SearchTableEntry(int articleNodeId,
+                                int languageId,
+                                SearchTableWorksEnums.ProductParts productPart,
+                                SearchTableWorksEnums.SearchCategories searchCategory,
                                 object value,
-                                int parentId)
-            : this(id, langId, part, cat)
+                                int lampId)
+            : this(articleNodeId, languageId, productPart, searchCategory)
             {
-            ParentId = parentId;
+            ParentId = lampId;
             Value = value;
             }
 

@@ -57,7 +57,7 @@ namespace SearchTableWorks
 
                     // With overrideExistent false and a zip already present, nothing is written
                     // and result stays false even though the temp files were created.
-                    if (overrideExistent || !File.Exists(zipFilePath))
+                    if (overrideExistent || !System.IO.File.Exists(zipFilePath))
                     {
                         result = DeCompressor.CompressToFile(
                             zipFilePath,
@@ -73,8 +73,8 @@ namespace SearchTableWorks
                 {
                     // The temp files are removed whether compression worked or not; only the zip
                     // is kept.
-                    File.Delete(path);
-                    File.Delete(xmlPath);
+                    System.IO.File.Delete(path);
+                    System.IO.File.Delete(xmlPath);
                 }
             }
             else
@@ -107,7 +107,7 @@ namespace SearchTableWorks
             {
                 var fileNameXmlSchema = Path.Combine(directory, string.Format(_xmlSchemaFileName, lcid));
 
-                if (File.Exists(fileNameXmlSchema))
+                if (System.IO.File.Exists(fileNameXmlSchema))
                 {
                     try
                     {
@@ -117,15 +117,15 @@ namespace SearchTableWorks
 
                         var fileNamexml = Path.Combine(directory, string.Format(_xmlTableFileName, lcid));
 
-                        if (File.Exists(fileNamexml))
+                        if (System.IO.File.Exists(fileNamexml))
                         {
                             _table.ReadXml(fileNamexml);
 
                             //alles ok
-                            File.Delete(fileNameXmlSchema);
+                            System.IO.File.Delete(fileNameXmlSchema);
                             // The extracted files are deleted only on full success; after a failed
                             // read they remain in the database directory.
-                            File.Delete(fileNamexml);
+                            System.IO.File.Delete(fileNamexml);
                             result = true;
                         }
                     }

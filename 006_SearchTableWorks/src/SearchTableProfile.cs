@@ -54,7 +54,7 @@ namespace SearchTableWorks
         public static SearchTableProfile CreateFromFile(string fileName)
             {
             if (string.IsNullOrEmpty(fileName.Trim())) throw new ArgumentNullException();
-            if (!File.Exists(fileName)) throw new FileNotFoundException();
+            if (!System.IO.File.Exists(fileName)) throw new FileNotFoundException();
 
             using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                 {
@@ -65,10 +65,10 @@ namespace SearchTableWorks
 
         public void SaveToFile(string fileName, bool overwrite)
             {
-            if (File.Exists(fileName))
+            if (System.IO.File.Exists(fileName))
                 {
                 if (overwrite)
-                    File.Delete(fileName);
+                    System.IO.File.Delete(fileName);
                 else
                     throw new IOException("File already exists.");
                 if (!m_Languages.Contains(0))

@@ -2670,7 +2670,7 @@ namespace PhotometryExport
             var multipleUseLine = ldcLines[indexOffset].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (multipleUseLine == null || multipleUseLine.Length < 13)
             {
-                ies.GetMultipleUseLine(ldcLines, ref multipleUseLine);
+                ies.GetMultipleUseLine(ldcLines, out multipleUseLine);
             }
             // More than one token means the values are laid out in rows. One token means the old
             // layout with one value per line, handled in the else branch.

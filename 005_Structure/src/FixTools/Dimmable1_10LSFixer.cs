@@ -20,7 +20,7 @@ namespace Structure.FixTools
             // A null, empty or missing path ends the step without touching the database and
             // without recording an error.
             if (string.IsNullOrEmpty(pathToDatabaseToUpdate)
-                || !File.Exists(pathToDatabaseToUpdate))
+                || !System.IO.File.Exists(pathToDatabaseToUpdate))
             {
                 return;
             }

@@ -26,7 +26,7 @@ namespace Structure.FixTools
         /// </summary>
         public void FixIssue(string pathToDatabaseToUpdate)
         {
-            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate))
+            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate))
             {
                 return;
             }

@@ -17,7 +17,7 @@ namespace Structure.FixTools
       public void FixIssue(string pathToDatabaseToUpdate)
       {
          // Return, if no database was selected.
-         if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate))
+         if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate))
             return;
 
          _pathToDatabase = pathToDatabaseToUpdate;

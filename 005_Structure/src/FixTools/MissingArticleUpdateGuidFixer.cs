@@ -23,7 +23,7 @@ namespace Structure.FixTools
       /// <param name="pathToDatabaseToUpdate">Path to database, where article update guids have to be added.</param>
       public void FixIssue(string pathToDatabaseToUpdate)
       {
-         if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate))
+         if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate))
             return;
 
          _dba = new DBA(pathToDatabaseToUpdate, false);

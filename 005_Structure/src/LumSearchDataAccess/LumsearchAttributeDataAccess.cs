@@ -252,6 +252,19 @@ namespace Structure.LumSearchDataAccess
         }
 
         /// <summary>
+        /// The MD5 (lower-case hex) of the attribute XML that PrepareDb imports, taken over its
+        /// UTF-8 bytes.
+        /// </summary>
+        public string GetImportedXmlCheckSum()
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                byte[] hash = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(LumSearchDataAccessRes.AttributesAndSearchTerms));
+                return BitConverter.ToString(hash).Replace("-", string.Empty).ToLowerInvariant();
+            }
+        }
+
+        /// <summary>
         /// Returns the <see cref="AttributeGroup"/> with the values of its subordinate <see cref="ArticleAttribute"/> instances for the given article.
         /// </summary>
         public AttributeGroup GetLocalizedGroupAttributeInitData(string attributeGroupReplicationId, int articleId)
@@ -619,7 +632,7 @@ namespace Structure.LumSearchDataAccess
             // On dispose with a connection still open, any pending transaction is rolled back, so
             // unfinished saves are not committed. If the rollback throws, the exception is
             // swallowed and the connection is closed instead.
-            if (disposing && _dba.State != DBAState.Closed)
+            if (disposing && _dba.State != ConnectionState.Closed)
             {
                 try
                 {

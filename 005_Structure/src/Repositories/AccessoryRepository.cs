@@ -15,7 +15,7 @@ namespace Structure.Repositories
 {
     internal class AccessoryRepository : DataRepository
     {
-        public AccessoryRepository(DBI dbi) : base(dbi) { }
+        public AccessoryRepository(DBI.DBI dbi) : base(dbi) { }
         #region Helper Functions
 
         /// <summary>

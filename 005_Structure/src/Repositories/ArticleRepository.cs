@@ -22,7 +22,7 @@ namespace Structure.Repositories
         /// Represents an Article Login Constructor.
         /// </summary>
         /// <param name="dbi">The given dbi.</param>
-        public ArticleRepository(DBI dbi) : base(dbi) { }
+        public ArticleRepository(DBI.DBI dbi) : base(dbi) { }
 
         /// <summary>
         /// Returns true, if no luminaire/object with the given identifier exists.

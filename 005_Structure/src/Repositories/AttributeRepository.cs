@@ -13,7 +13,7 @@ namespace Structure.Repositories
 
     internal class AttributeRepository : DataRepository, IAttributeRepository
     {
-        public AttributeRepository(DBI dbi)
+        public AttributeRepository(DBI.DBI dbi)
             : base(dbi)
         {
         }

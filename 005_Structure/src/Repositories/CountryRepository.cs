@@ -9,10 +9,10 @@ namespace Structure.Repositories
     internal class CountryRepository : DataRepository {
         protected bool DefaultUseTransaction = true;
 
-        public CountryRepository(DBI dbi) : base(dbi) {
+        public CountryRepository(DBI.DBI dbi) : base(dbi) {
         }
 
-        public CountryRepository(DBI dbi, bool useTransaction) : base(dbi) {
+        public CountryRepository(DBI.DBI dbi, bool useTransaction) : base(dbi) {
             this.DefaultUseTransaction = useTransaction;
         }
 

@@ -6,24 +6,24 @@ namespace Structure.Repositories {
 
     /// <summary>Description of DataRepository.</summary>
     internal abstract class DataRepository {
-        protected DBI _dbi;
+        protected DBI.DBI _dbi;
         public RepositoryLocator Locator { get; set; }
 
         /// <summary>
         /// Read from DBI, so it is the same for every repository.
         /// </summary>
-        public static StructureEnums.DatabaseTypes DBMSType => (StructureEnums.DatabaseTypes)DBI.DBType;
+        public static StructureEnums.DatabaseTypes DBMSType => (StructureEnums.DatabaseTypes)DBI.DBI.DBType;
 
         public OleDbConnection OleDbConnection => this._dbi.OleDbConnection;
 
-        protected DataRepository(DBI dbi) {
+        protected DataRepository(DBI.DBI dbi) {
             this._dbi = dbi;
         }
 
         /// <summary>
         /// Requires an open connection; errors are written to the console and rethrown unchanged.
         /// </summary>
-        public DataTable ExecuteDBQuery(string sqlQuery, OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters, bool transaction) {
+        public DataTable ExecuteDBQuery(string sqlQuery, OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters = null, bool transaction = true) {
             if (this._dbi.State != ConnectionState.Open) {
                 throw new DatabaseIsClosedExeption();
             }

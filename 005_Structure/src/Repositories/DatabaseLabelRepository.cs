@@ -6,7 +6,7 @@ namespace Structure.Repositories {
 
     /// <summary>Summary description for DatabaseLabelRepository</summary>
     internal class DatabaseLabelRepository : DataRepository {
-        public DatabaseLabelRepository(DBI dbi) : base(dbi) {
+        public DatabaseLabelRepository(DBI.DBI dbi) : base(dbi) {
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Structure.Repositories {
 
         private int m_ProcessedArticles;
 
-        public DatabaseRepository(DBI dbi) : base(dbi) {
+        public DatabaseRepository(DBI.DBI dbi) : base(dbi) {
         }
 
         /// <summary>

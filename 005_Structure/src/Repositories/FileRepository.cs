@@ -16,7 +16,7 @@ namespace Structure.Repositories
     /// </summary>
     internal class FileRepository : DataRepository
     {
-        public FileRepository(DBI dbi) : base(dbi) { }
+        public FileRepository(DBI.DBI dbi) : base(dbi) { }
 
         /// <summary>
         /// Lists the file names linked under nodes of type File with the LuminaireDataComment

@@ -18,7 +18,7 @@ namespace Structure.Repositories
     /// </summary>
     internal class GroupRepository : DataRepository
     {
-        public GroupRepository(DBI dbi) : base(dbi)
+        public GroupRepository(DBI.DBI dbi) : base(dbi)
         {
         }
 

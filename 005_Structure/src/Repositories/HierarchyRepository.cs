@@ -8,7 +8,7 @@ namespace Structure.Repositories
 {
     internal class HierarchyRepository : DataRepository
     {
-        public HierarchyRepository(DBI dbi) : base(dbi)
+        public HierarchyRepository(DBI.DBI dbi) : base(dbi)
         {
 
         }

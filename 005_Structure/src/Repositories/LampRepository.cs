@@ -15,7 +15,7 @@ namespace Structure.Repositories
     /// </summary>
     internal class LampRepository : DataRepository
     {
-        public LampRepository(DBI dbi) : base(dbi)
+        public LampRepository(DBI.DBI dbi) : base(dbi)
         {
         }
 

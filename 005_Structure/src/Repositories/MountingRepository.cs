@@ -12,7 +12,7 @@ namespace Structure.Repositories
     {
         #region Constructors
 
-        public MountingRepository(DBI dbi) : base(dbi) { }
+        public MountingRepository(DBI.DBI dbi) : base(dbi) { }
 
         #endregion
 

@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 namespace Structure.Repositories {
     internal class StructureRepository : DataRepository {
-        public StructureRepository(DBI dbi) : base(dbi)
+        public StructureRepository(DBI.DBI dbi) : base(dbi)
         {
         }
 
@@ -2230,7 +2230,7 @@ namespace Structure.Repositories {
         public void RepairAndCompactDatabase()
         {
             RepositoryStorage rs = Locator.Resolve<RepositoryStorage>();
-            if (File.Exists(rs.DbPath))
+            if (System.IO.File.Exists(rs.DbPath))
             {
 
                 // JRO compacts into a separate file. The original is replaced only after that file
@@ -2243,10 +2243,10 @@ namespace Structure.Repositories {
                 // the target must not exist.
                 je.CompactDatabase("Data Source=" + path, "Data Source=" + path + ".BAK");
 
-                if(File.Exists(path + ".BAK"))
+                if(System.IO.File.Exists(path + ".BAK"))
                 {
-                    File.Delete(path);
-                    File.Move(path + ".BAK", path);
+                    System.IO.File.Delete(path);
+                    System.IO.File.Move(path + ".BAK", path);
                 }                
             }
         }

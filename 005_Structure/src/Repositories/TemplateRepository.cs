@@ -14,7 +14,7 @@ namespace Structure.Repositories
     {
         #region constructor
 
-        public TemplateRepository(DBI dbi)
+        public TemplateRepository(DBI.DBI dbi)
             : base(dbi)
         {
         }

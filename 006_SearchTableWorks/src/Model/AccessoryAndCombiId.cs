@@ -7,6 +7,12 @@ namespace SearchTableWorks.Model
     /// </summary>
     public class AccessoryAndCombiId
     {
+        public AccessoryAndCombiId(int combiId, int accessoryNodeId)
+        {
+            CombiId = combiId;
+            Accessory = new Accessory { ID = accessoryNodeId };
+        }
+
         public int CombiId { get; set; }
 
         public Accessory Accessory { get; set; }

@@ -1,0 +1,89 @@
+// Stand-in for the host program's ULD COM library (Dial.Dialux.UnifiedLuminaireData): reads an
+// EULUMDAT (LDT) file into a product with one data item and one LEO, as the host's loader does.
+// Lengths in the file are millimetres, the ULD's metres. IES, TM-14 and LTLI are converted by the
+// host program only: this stand-in throws NotSupportedException for them.
+using System;
+using System.Globalization;
+using System.Text;
+using System.Xml.Linq;
+
+namespace Dial.Dialux.UnifiedLuminaireData
+{
+    internal static class LdtReader
+    {
+        internal static XElement ReadProduct(byte[] content)
+        {
+            string[] lines = Encoding.GetEncoding(28591).GetString(content).Replace("\r\n", "\n").Replace('\r', '\n').Split('\n');
+            try
+            {
+                return ReadProduct(content, lines);
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is OverflowException)
+            {
+                throw new NotSupportedException("The data is no LDT file; other photometry formats are converted by the host program only.", e);
+            }
+        }
+
+        private static XElement ReadProduct(byte[] content, string[] lines)
+        {
+            // Line numbers below count from 0: line 12 of the array is line 13 of the file.
+            int.Parse(lines[1].Trim(), CultureInfo.InvariantCulture);
+            int lampSetCount = int.Parse(lines[25].Trim(), CultureInfo.InvariantCulture);
+            string name = lines[8].Trim();
+
+            var product = new ProductClass { Manufacturer = lines[0].Trim() };
+            product.set_ArticleName(0, name);
+            product.set_ArticleNo(0, lines[9].Trim());
+
+            var dataItem = new DataItemClass { Name = name, Size = ToSize(Number(lines[12]), Number(lines[13]), Number(lines[14])) };
+
+            double leoLength = Number(lines[15]);
+            double leoWidth = Number(lines[16]);
+            var leo = new LightEmittingObjClass
+            {
+                ID = 1,
+                Name = name,
+                Shape2D = leoWidth == 0 && leoLength > 0 ? Shape2DType.L2DTYPE_ROUND : Shape2DType.L2DTYPE_RECTANGLE,
+                Size = ToSize(leoLength, leoWidth, 0),
+                HeightC0 = Number(lines[17]) / 1000,
+                HeightC90 = Number(lines[18]) / 1000,
+                HeightC180 = Number(lines[19]) / 1000,
+                HeightC270 = Number(lines[20]) / 1000
+            };
+            leo.PhotometricObj.EtaA = Number(lines[22]);
+
+            for (int i = 0; i < lampSetCount; i++)
+            {
+                int first = 26 + 6 * i;
+                var lampData = new LampDataClass
+                {
+                    NoLamps = (int)Number(lines[first]),
+                    Flux = Number(lines[first + 2]),
+                    TotalLoad = Number(lines[first + 5])
+                };
+                lampData.set_Name(0, lines[first + 1].Trim());
+                leo.AddLampData(lampData);
+            }
+
+            object photometry = content;
+            UldXml.SetBytes(leo.Element, "Photometry", photometry);
+            dataItem.AddLightEmittingObj(leo);
+            product.AddDataItem(dataItem);
+            return product.Element;
+        }
+
+        /// <summary>
+        /// A width of 0 marks a round shape, whose length is its diameter in both directions.
+        /// </summary>
+        private static tagVec3D ToSize(double lengthInMillimetres, double widthInMillimetres, double heightInMillimetres)
+        {
+            double width = widthInMillimetres == 0 ? lengthInMillimetres : widthInMillimetres;
+            return new tagVec3D { m_X = lengthInMillimetres / 1000, m_Y = width / 1000, m_Z = heightInMillimetres / 1000 };
+        }
+
+        private static double Number(string line)
+        {
+            return double.Parse(line.Trim().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+    }
+}

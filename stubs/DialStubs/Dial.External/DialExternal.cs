@@ -1,0 +1,7 @@
+// Stand-in for the maker's namespace Dial.External: the code only imports it.
+namespace Dial.External
+{
+    internal static class ExternalNamespace
+    {
+    }
+}

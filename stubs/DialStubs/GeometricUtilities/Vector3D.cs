@@ -1,0 +1,19 @@
+// Stand-in for the maker's geometry library GeometricUtilities: a three-component vector.
+namespace GeometricUtilities
+{
+    public class Vector3D
+    {
+        public Vector3D(double x, double y, double z)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+        }
+
+        public double X { get; set; }
+
+        public double Y { get; set; }
+
+        public double Z { get; set; }
+    }
+}
