@@ -255,11 +255,10 @@ namespace StandardCatalogue
         {
             switch (args.PeripheryState)
             {
-                case PeripheryState.InitialyOpen:
-                case PeripheryState.Open:
+                case PeripheryState.Active:
                     this.Invoke(new MethodInvoker(this.EnableDxButtons));
                     break;
-                case PeripheryState.Closed:
+                case PeripheryState.Inactive:
                     this.Invoke(new MethodInvoker(this.DisableDxButtons));
                     this.Invoke(new MethodInvoker(this.CallDialuxNotRunningStrategy));
                     break;
@@ -507,7 +506,7 @@ namespace StandardCatalogue
 
             bool isDefault = dbSettings.Label.ToLower().Equals("default");
             bool isPathAvailable = Directory.Exists(dbSettings.DatabasePath);
-            bool doesFileExist = File.Exists(Path.Combine(dbSettings.DatabasePath, "Catalogue.dxb"));
+            bool doesFileExist = System.IO.File.Exists(Path.Combine(dbSettings.DatabasePath, "Catalogue.dxb"));
             if (isDefault)
             {
                 if (!isPathAvailable || !doesFileExist)
@@ -1088,7 +1087,7 @@ namespace StandardCatalogue
                 {
                     try
                     {
-                        File.Delete(pdfPath);
+                        System.IO.File.Delete(pdfPath);
                     }
                     catch (IOException)
                     {
@@ -1823,7 +1822,7 @@ namespace StandardCatalogue
 
                 i++;
             }
-            while (File.Exists(path));
+            while (System.IO.File.Exists(path));
 
             return path;
         }
@@ -2107,7 +2106,7 @@ namespace StandardCatalogue
                                                                                           };
                                                                                   });
 
-            var updateInformation = new UpdateInformation
+            var updateInformation = new Dial.Catalogues.Updater.Xml.UpdateInformation
             {
                 CatalogueExecutablePath = Assembly.GetExecutingAssembly().Location,
                 CatalogueStartupArguments = startArgs,
@@ -2122,7 +2121,7 @@ namespace StandardCatalogue
             var updaterProcess = new Process {StartInfo = new ProcessStartInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Updater", "CatalogueUpdater.exe"), string.Format("-xml \"{0}\"", updateSetupFileName))};
             updaterProcess.Start();
             updaterProcess.WaitForExit();
-            File.Delete(updateSetupFileName);
+            System.IO.File.Delete(updateSetupFileName);
         }
 
 

@@ -31,12 +31,12 @@ CREATE INDEX [LanguageDependentInfoLink.ChildID] ON LanguageDependentInfoLink (C
 CREATE TABLE PropertyTranslation (ParentTableID INTEGER, ParentID INTEGER, LanguageDependentInfoID INTEGER, SortNo INTEGER);
 CREATE TABLE HierarchyNode (NodeID INTEGER PRIMARY KEY, LanguageID INTEGER, PreviousNodeID INTEGER, HierarchyLevel INTEGER, SortNo INTEGER, NodePresentationTypeID INTEGER);
 
--- Lookup tables, filled from the enumerations by StructureRepository.ImportEnums.
-CREATE TABLE NodeType (ID INTEGER, Label TEXT(255) COLLATE NOCASE);
-CREATE TABLE NodeSubType (ID INTEGER, Label TEXT(255) COLLATE NOCASE);
-CREATE TABLE LanguageDependentInfoType (ID INTEGER, Label TEXT(255) COLLATE NOCASE, DialDefined INTEGER);
-CREATE TABLE InformationType (ID INTEGER, Label TEXT(255) COLLATE NOCASE, DialDefined INTEGER);
-CREATE TABLE TableName (ID INTEGER, Content TEXT(255) COLLATE NOCASE, PrimaryKeyName TEXT(255) COLLATE NOCASE);
+-- Lookup tables, filled from the enumerations by StructureRepository.ImportEnums; one row per ID.
+CREATE TABLE NodeType (ID INTEGER PRIMARY KEY, Label TEXT(255) COLLATE NOCASE);
+CREATE TABLE NodeSubType (ID INTEGER PRIMARY KEY, Label TEXT(255) COLLATE NOCASE);
+CREATE TABLE LanguageDependentInfoType (ID INTEGER, Label TEXT(255) COLLATE NOCASE, DialDefined INTEGER, PRIMARY KEY (ID, DialDefined));
+CREATE TABLE InformationType (ID INTEGER, Label TEXT(255) COLLATE NOCASE, DialDefined INTEGER, PRIMARY KEY (ID, DialDefined));
+CREATE TABLE TableName (ID INTEGER PRIMARY KEY, Content TEXT(255) COLLATE NOCASE, PrimaryKeyName TEXT(255) COLLATE NOCASE);
 
 -- Helper tables with texts per language.
 CREATE TABLE Shape3D (ID INTEGER, LanguageID INTEGER, Label TEXT(255) COLLATE NOCASE);
@@ -104,3 +104,76 @@ INSERT INTO _DatabaseStatus (Property, Value) VALUES ('IncrementalDatabaseVersio
 INSERT INTO _DatabaseStatus (Property, Value) VALUES ('DBStructure', '3.10.3.0');
 INSERT INTO _DatabaseStatus (Property, Value) VALUES ('MinRequiredDMTVersion', '3.10.3.0');
 INSERT INTO _DatabaseStatus (Property, Value) VALUES ('EnumVersion', '3.10.3.0');
+
+-- The special nodes the code addresses by id (StructureEnums): 0 NotAssigned and 1 Assigned (checked
+-- with their node type labels by DatabaseRepository), AR_VariableRootNodes.LampTypes 2, TopNode 3-7,
+-- HeadNodeIDs.Lamps 8, SpecialNodes 9-10, NodeType.Dummy 11, CategoryTypes.SearchCriteria 17. The
+-- ones above 10 hang under Root, so they count as used nodes.
+INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES
+    (0, 12, 0, 'NotAssigned'), (1, 26, 0, 'Assigned'), (2, 23, 0, 'LampTypes'), (3, 23, 0, 'Pool'),
+    (4, 23, 0, 'ManufacturerInfoPool'), (5, 23, 0, 'LumSearchApplicationPool'), (6, 23, 0, 'ProductRegionalization'),
+    (7, 23, 0, 'TranslatableObject'), (8, 23, 0, 'Lamps'), (9, 23, 0, 'Root'), (10, 23, 0, 'Library'),
+    (11, 23, 0, 'Dummy'), (17, 23, 0, 'SearchCriteria');
+INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (9, 11, 0), (9, 17, 0);
+
+-- NodeType, NodeSubType, TableName, LanguageDependentInfoType and InformationType hold one row per
+-- value of StructureEnums.NodeTypes (with NodeType, TreeNodeType), NodeSubTypes, TableNames, LanguageDependentInfoTypes (with
+-- LanguageDependentInformationTypes, LangDependInformationType) and InfoTypes (with InformationTypes,
+-- InformationType), labelled with a member name: the one the SQL asks for where it asks for one.
+INSERT INTO NodeType (ID, Label) VALUES
+    (0, 'Article'), (1, 'Geometry'), (2, 'GeometryCombi'), (3, 'GeometryCombiOptional'), (4, 'GeometryOptional'),
+    (5, 'File'), (6, 'Module'), (7, 'Country'), (8, 'Category'), (9, 'Mounting'), (10, 'Template'),
+    (11, 'MountingOptionals'), (12, 'NotAssigned'), (13, 'Catalogue'), (14, 'DatabaseLabel'), (15, 'Diagram'),
+    (16, 'Family'), (17, 'HierarchyItemNode'), (18, 'Language'), (19, 'LUMSEARCHAPPLICATION'), (20, 'Manufacturer'),
+    (21, 'Group'), (22, 'OptionalSubdivision'), (23, 'Structure'), (24, 'ChannelType'), (25, 'SystemSettings'),
+    (26, 'Assigned'), (28, 'Accessory'), (29, 'AccessoryCombination'), (30, 'Modification'), (33, 'Region'),
+    (34, 'REGIONTEMPLATE'), (35, 'DefaultRegion');
+INSERT INTO NodeSubType (ID, Label) VALUES
+    (0, 'None'), (1, 'EquipmentGeometry'), (2, 'Lamp'), (3, 'PhotometricGeometry'), (4, 'LuminaireCaseGeometry'),
+    (5, 'FilterGeometry'), (6, 'DatabaseLabel'), (7, 'UserDefined'), (8, 'NotAssigned'), (9, 'LUMSEARCHAPPLICATION'),
+    (10, 'LampType'), (11, 'MountingPlace'), (12, 'DirectionalityClassification'), (13, 'Adjustability'),
+    (14, 'DCIP'), (15, 'PhotometricMeasurementModule'), (16, 'LampPhotometricMeasurementModule'),
+    (17, 'LuminaireDataComment'), (29, 'LUMSEARCHAPPLICATIONFILE'), (30, 'ManImageLogo'), (31, 'ManImagePictureLarge'),
+    (32, 'ManImagePicture2'), (33, 'ManImagePicture3'), (34, 'ManImagePicture4'), (35, 'ManImagePicture5'),
+    (36, 'PictureGroup'), (37, 'CalculationRelevantName'), (38, 'CalculationInformation'), (39, 'ArticleEAN'),
+    (40, 'VariantOption'), (41, 'ArticleOption'), (42, 'CompatibleLamp'), (43, 'DocumentPath'), (44, 'EMAttachment'),
+    (45, 'EMAttachmentParentPartNumber'), (46, 'FieldInformation'), (47, 'OEA'), (48, 'Accessory'),
+    (49, 'SparePart'), (50, 'Certificate'), (51, 'MountingInformation'), (52, 'MaintenanceInformation'),
+    (53, 'SensorInformation'), (54, 'ControlGearInformation'), (55, 'WarrantyInformation'), (56, 'OEAMainDescription'),
+    (57, 'OEAPower'), (58, 'OEAOthers'), (59, 'LampEAN'), (60, 'LampDocumentPath'), (61, 'LampOption'),
+    (62, 'LampFieldInformation'), (63, 'LampOEA'), (64, 'LampOEAMainDescription'), (65, 'LampOEAPower'),
+    (66, 'LampOEAOthers');
+INSERT INTO TableName (ID, Content, PrimaryKeyName) VALUES
+    (0, 'Article', ''), (1, 'Node', ''), (2, 'Information', ''), (3, 'LanguageDependentInformation', ''),
+    (4, 'Spectrum', ''), (5, 'LampMF', ''), (6, 'LightEmittingObjMF', ''), (7, 'PhotometryData', ''),
+    (8, 'DA_TYPE', ''), (9, 'GeometryModification', ''), (10, 'AT_Common', ''), (11, 'GeometryHeightLightEmittingObject', ''),
+    (12, 'LampData', ''), (13, 'Geometry', ''), (14, 'HierarchyNode', ''), (15, 'MountingInfo', ''),
+    (26, 'FILE_NAME', '');
+INSERT INTO LanguageDependentInfoType (ID, Label, DialDefined) VALUES
+    (0, 'Name', 1), (1, 'Number', 1), (2, 'Description', 1), (3, 'ArticleAdvertisement', 1), (4, 'Adress', 1),
+    (5, 'DBVersion', 1), (6, 'EMailAddress', 1), (7, 'LampColor', 1), (8, 'EMailAddress2', 1), (9, 'PhoneNumber', 1),
+    (10, 'CategoryName', 1), (11, 'PhoneNumber2', 1), (22, 'MobileNumber', 1), (23, 'MobileNumber2', 1),
+    (24, 'URL', 1), (25, 'ReleaseNote', 1), (37, 'ChannelDisplayName', 1), (38, 'DbLabelDisplayName', 1),
+    (39, 'RegionName', 1), (41, 'MountingType', 1), (42, 'OtherPart', 1), (43, 'ISeries', 1), (44, 'LuminarySymbol', 1),
+    (45, 'AdditionalInformationViewSymbol', 1), (46, 'Group', 1), (47, 'WebPage', 1);
+INSERT INTO InformationType (ID, Label, DialDefined) VALUES
+    (1, 'Comment', 1), (2, 'SortNumber', 1), (3, 'InternalName', 1), (4, 'INFO_NOOFBULBS', 1), (5, 'TotalLoad', 1),
+    (6, 'CountryCode', 1), (7, 'Others', 1), (8, 'Path', 1), (9, 'LanguageID', 1), (10, 'ProductTypeID', 1),
+    (11, 'NominalVoltage', 1), (12, 'IkRating', 1), (13, 'ApplianceClass', 1), (14, 'ExpirationDate', 1),
+    (15, 'Price', 1), (16, 'Currency', 1), (17, 'InternalMark', 1), (18, 'ArbSorting', 1), (20, 'LightingSchemeName', 1),
+    (21, 'LightingSchemeDescription', 1), (22, 'ReferenceNodeID', 1), (23, 'IncompIes', 1), (24, 'ApplyFilterSpectrum', 1),
+    (25, 'GUID', 1), (26, 'OriginalLuminaireID', 1), (27, 'LuminaireEfficacy', 1), (28, 'AdditionalInfo1', 1),
+    (29, 'AdditionalInfo2', 1), (30, 'AdditionalInfo3', 1), (31, 'Ean', 1), (32, 'INFO_OVERRIDE_BIM_GEOMETRY', 1),
+    (33, 'AdditionalInfo4', 1), (34, 'Position', 1), (35, 'FluxCorrectionFactor', 1), (37, 'AccessoryType', 1),
+    (38, 'INFO_EMERGENCY_BALLAST_LUMEN_FACTOR', 1), (39, 'INFO_POSTPOWERUSE', 1), (40, 'INFO_PREPOWERUSE', 1),
+    (47, 'INFO_LAMPCANOVERRIDEPHOTOMETRY', 1), (48, 'INFO_POSITION', 1), (49, 'INFO_REFERENCE_LAMP_ID', 1),
+    (50, 'INFO_PARTNAME', 1), (52, 'INFO_ROTATION_ORDER', 1), (53, 'INFO_LAMPCHANGECOUNT', 1), (54, 'INFO_LDC_ROTATION', 1),
+    (55, 'INFO_SOCKET', 1), (56, 'INFO_POWERRANGE', 1), (57, 'INFO_BUG_LEO_ID', 1), (59, 'PowerSupplyValuesList', 1),
+    (60, 'PowerSupplyCurrentList', 1), (61, 'DesignCategoryDialuxID', 1), (62, 'GroupNumber', 1),
+    (63, 'Name', 1), (64, 'ReferenceListSortNumber', 1), (65, 'StockNoteStatus', 1), (66, 'StockNoteDate', 1),
+    (67, 'PhotometricCode', 1), (69, 'INFO_OVERRIDE_MODEL_GEOMETRY', 1), (101, 'StructuralDescription', 1),
+    (102, 'AttributesSearchinformation', 1), (103, 'Ldt1_1', 1), (104, 'Ldt2_1', 1), (105, 'Ldt2_2', 1),
+    (106, 'Ldt2_3', 1), (107, 'Ldt2_4', 1), (108, 'Ldt2_5', 1), (109, 'Ldt2_6', 1), (110, 'Ldt2_7', 1),
+    (111, 'Ldt3_1', 1), (112, 'Ldt3_2', 1), (113, 'Ldt3_3', 1), (114, 'Ldt3_4', 1), (115, 'Ldt3_5', 1),
+    (116, 'Ldt4_1', 1), (117, 'Ldt4_2', 1), (118, 'Ldt4_3', 1), (119, 'Ldt4_4', 1), (120, 'Ldt4_5', 1),
+    (121, 'Ldt4_6', 1), (122, 'Ldt4_7', 1);

@@ -16,6 +16,14 @@ namespace Structure
         #region ================================== ADDITIONAL PROPERTIES ==============================
         public Spectrum SpectrumRef { get; set; }
 
+        /// <summary>
+        /// The accessory's own node ID, under which the search table lists it.
+        /// </summary>
+        public int ArticleNodeId
+        {
+            get { return ID; }
+        }
+
         #region === DIAL DEFINED ===
         public string Ean
         {

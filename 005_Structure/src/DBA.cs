@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.OleDb;
 using System.Linq;
 using Dial.Data.OleDatabases;
 using Structure.LumSearchDataAccess;
@@ -120,7 +119,7 @@ namespace Structure
 
         public ConnectionState State => _dbi.State;
 
-        public OleDbConnection OleDbConnection => Storage.OleDbConnection;
+        public OleDatabaseReference OleDbConnection => Storage.OleDbConnection;
 
         public LumsearchAttributeDataAccess LumsearchDataAccess
         {
@@ -263,6 +262,11 @@ namespace Structure
         public int GetNextFreeID(string table, bool transaction)
         {
             return _locator.Resolve<StructureRepository>().GetNextFreeId(table, transaction);
+        }
+
+        public int GetNextFreeID(string table, string idField, bool transaction)
+        {
+            return _locator.Resolve<StructureRepository>().GetNextFreeId(table, idField, transaction);
         }
 
         public int GetNodeSubTypeID(int nodeID)

@@ -1,7 +1,6 @@
 namespace DBI
 {
     using System.Data;
-    using System.Data.OleDb;
     using Dial.Data.OleDatabases;
     using Structure;
 
@@ -26,7 +25,7 @@ namespace DBI
 
         public ConnectionState State => _databaseAccess.State;
 
-        public OleDbConnection OleDbConnection => _databaseAccess.Connection;
+        public OleDatabaseReference OleDbConnection => _databaseAccess.Connection;
 
         public DataTable ExecuteDBQuery(string sqlQuery, OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters, bool transaction)
         {

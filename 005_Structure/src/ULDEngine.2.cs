@@ -1,6 +1,7 @@
 using Dial.Dialux.UnifiedLuminaireData;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Structure
 {
@@ -93,11 +94,14 @@ namespace Structure
 			if (!IgnoreRotationOrder)
 				uldLeo.RotationOrder = surface.RotationOrder;
 
-			// The catalogue's equipments replace the lamp sets of the photometry file.
-			uldLeo.RemoveAllLampData();
+			// The catalogue's equipments replace the lamp sets of the photometry file, ordered as
+			// LampData compares them (by the equipment's SortNo), so the default comes first.
+			var lampDatas = new List<LampData>();
 			if (leo.LampData != null)
-				uldLeo.AddLampData(CreateUldLampData(leo.LampData));
-			foreach (LampData lampData in leo.LampDataOptionals)
+				lampDatas.Add(leo.LampData);
+			lampDatas.AddRange(leo.LampDataOptionals);
+			uldLeo.RemoveAllLampData();
+			foreach (LampData lampData in lampDatas.OrderBy(lampData => lampData))
 				uldLeo.AddLampData(CreateUldLampData(lampData));
 
 			return uldLeo;

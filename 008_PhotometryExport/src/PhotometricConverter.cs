@@ -582,9 +582,9 @@ namespace PhotometryExport
             if (fileName == null)
                 throw new ArgumentNullException();
 
-            if (!File.Exists(fileName)) throw new FileNotFoundException();
+            if (!System.IO.File.Exists(fileName)) throw new FileNotFoundException();
             ASCIIEncoding ccsid850 = new ASCIIEncoding();
-            return ccsid850.GetBytes(File.ReadAllText(fileName));
+            return ccsid850.GetBytes(System.IO.File.ReadAllText(fileName));
         }
 
         static  string[] ReadPhotometryFileAsStringArray(string fileName)
@@ -595,9 +595,9 @@ namespace PhotometryExport
             if (fileName == null)
                 throw new ArgumentNullException();
 
-            if (!File.Exists(fileName)) throw new FileNotFoundException();
+            if (!System.IO.File.Exists(fileName)) throw new FileNotFoundException();
 
-            return File.ReadAllLines(fileName);
+            return System.IO.File.ReadAllLines(fileName);
         }
 
         void ConvertByte2String()

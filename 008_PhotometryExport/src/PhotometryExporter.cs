@@ -583,7 +583,7 @@ namespace PhotometryExport
         /// <returns>
         ///  The count of exported files.
         /// </returns>
-        public int ExportPhotometries(List<int> articleIds, int langId, string targetDir, string manufName, PhotometryType fileType, bool rotateIES, bool useLeoSpapeAsModelShape = false, bool writeModifiedByDial=true)
+        public int ExportPhotometries(List<int> articleIds, int langId, string targetDir, string manufName, PhotometryType fileType, bool rotateIES, bool writeModifiedByDial = true, bool useLeoSpapeAsModelShape = false)
         {
             // A single article that cannot be loaded ends the whole call with 0; the remaining ids
             // are not tried.
@@ -613,7 +613,7 @@ namespace PhotometryExport
             CloseCon();
             // The connection is closed before exporting, because the article overload works only
             // on the loaded objects.
-            return ExportPhotometries(articles, langId, targetDir, manufName, fileType, rotateIES, useLeoSpapeAsModelShape, writeModifiedByDial);
+            return ExportPhotometries(articles, langId, targetDir, manufName, fileType, rotateIES, writeModifiedByDial, useLeoSpapeAsModelShape);
         }
 
         /// <summary>

@@ -27,8 +27,8 @@ namespace Structure.Repositories
         public int Insert(Country country, bool useTransaction) {
             var structRepo = this.Locator.Resolve<StructureRepository>();
             country.ID = structRepo.CreateNewNode(
-                StructureEnums.NodeTypes.Country,
-                StructureEnums.NodeSubTypes.NotAssigned,
+                (int)StructureEnums.NodeTypes.Country,
+                (int)StructureEnums.NodeSubTypes.NotAssigned,
                 string.Empty,
                 useTransaction);
             structRepo.SaveInformationList(country, useTransaction);
@@ -114,7 +114,7 @@ namespace Structure.Repositories
             var structRepo = this.Locator.Resolve<StructureRepository>();
             // Lazy: each country is loaded with its own queries only when the sequence is
             // enumerated, and again on every enumeration.
-            return structRepo.GetSubNodes(StructureEnums.TopNode.Pool, StructureEnums.NodeTypes.Country, useTransaction).Select(node => this.GetById(node.Id, useTransaction));
+            return structRepo.GetSubNodes(StructureEnums.TopNode.Pool, (int)StructureEnums.NodeTypes.Country, useTransaction).Select(node => this.GetById(node.Id, useTransaction));
         }
 
         public Country GetById(int nodeId) {

@@ -14,7 +14,7 @@ namespace Structure.Repositories {
         /// </summary>
         public static StructureEnums.DatabaseTypes DBMSType => (StructureEnums.DatabaseTypes)DBI.DBI.DBType;
 
-        public OleDbConnection OleDbConnection => this._dbi.OleDbConnection;
+        public OleDatabaseReference OleDbConnection => this._dbi.OleDbConnection;
 
         protected DataRepository(DBI.DBI dbi) {
             this._dbi = dbi;

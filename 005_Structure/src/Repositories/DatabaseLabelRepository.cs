@@ -20,8 +20,8 @@ namespace Structure.Repositories {
 
             var structRepo = this.Locator.Resolve<StructureRepository>();
             databaseLabel.ID = structRepo.CreateNewNode(
-                StructureEnums.NodeTypes.DatabaseLabel,
-                StructureEnums.NodeSubTypes.DatabaseLabel,
+                (int)StructureEnums.NodeTypes.DatabaseLabel,
+                (int)StructureEnums.NodeSubTypes.DatabaseLabel,
                 string.Empty,
                 transaction);
             // Translations are only written when this flag is set.
@@ -100,7 +100,7 @@ namespace Structure.Repositories {
 
             // Lazy: each label is loaded by GetById only when enumerated, so Any() and
             // FirstOrDefault() load at most one.
-            return structRepo.GetSubNodes(StructureEnums.TopNode.Pool, StructureEnums.NodeTypes.DatabaseLabel, StructureEnums.NodeSubTypes.DatabaseLabel, transaction).Select(node => this.GetById(node.Id, transaction));
+            return structRepo.GetSubNodes(StructureEnums.TopNode.Pool, (int)StructureEnums.NodeTypes.DatabaseLabel, (int)StructureEnums.NodeSubTypes.DatabaseLabel, transaction).Select(node => this.GetById(node.Id, transaction));
         }
 
         public DatabaseLabel GetById(int nodeId, bool transaction) {

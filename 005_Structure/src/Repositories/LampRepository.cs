@@ -1,7 +1,7 @@
+using StructureEnums;
 namespace Structure.Repositories
 {
     using Dial.Data.OleDatabases;
-    using StructureEnums;
     using StructureExceptions;
     using System;
     using System.Collections.Generic;

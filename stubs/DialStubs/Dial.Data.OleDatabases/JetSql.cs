@@ -277,10 +277,12 @@ namespace Dial.Data.OleDatabases
         private static string[] ColumnNames(SqliteDataReader reader)
         {
             var names = Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToArray();
-            if (names.Distinct(StringComparer.OrdinalIgnoreCase).Count() == names.Length)
+            if (names.Distinct(StringComparer.OrdinalIgnoreCase).Count() == names.Length && !names.Any(name => Regex.IsMatch(name, @":\d+$")))
                 return names;
 
+            // SQLite names a repeated column of a "*" "Name:1"; JET names it as below.
             var schema = reader.GetSchemaTable();
+            names = names.Select((name, i) => Regex.Replace(name, @":\d+$", string.Empty) == Convert.ToString(schema.Rows[i]["BaseColumnName"]) ? Regex.Replace(name, @":\d+$", string.Empty) : name).ToArray();
             var qualified = names.Select((name, i) => Convert.ToString(schema.Rows[i]["BaseTableName"]) + "." + name).ToArray();
             var result = (string[])names.Clone();
             for (var i = 0; i < names.Length; i++)

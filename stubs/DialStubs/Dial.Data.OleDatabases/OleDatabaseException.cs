@@ -1,8 +1,8 @@
-// Stand-in for the maker's Dial.Data.OleDatabases exception: raised when the database cannot be
-// opened or a command fails.
+// Stand-in for the maker's Dial.Data.OleDatabases exception, in namespace Dial.Exceptions where the
+// catalogue catches it: raised when the database cannot be opened or a command fails.
 using System;
 
-namespace Dial.Data.OleDatabases
+namespace Dial.Exceptions
 {
     public class OleDatabaseException : Exception
     {

@@ -12,6 +12,7 @@ using System.Data.OleDb;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Dial.Exceptions;
 using Mono.Data.Sqlite;
 
 namespace Dial.Data.OleDatabases

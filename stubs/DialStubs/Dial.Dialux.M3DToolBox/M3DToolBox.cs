@@ -16,6 +16,11 @@ namespace Dial.Dialux.M3DToolBox
 
     public class M3DDescr : IM3DDescr2
     {
+        public object Previews
+        {
+            get { throw new InvalidOperationException("No M3D model has been loaded."); }
+        }
+
         public void LoadSafeArray(ref object data)
         {
             throw ModelReader.NotAvailable("M3D");
