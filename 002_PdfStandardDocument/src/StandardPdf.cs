@@ -199,9 +199,9 @@ namespace PdfStandardDocument
             finally
             {
                 // The stylesheet file is removed even when starting the viewer fails.
-                if (File.Exists(cssPath))
+                if (System.IO.File.Exists(cssPath))
                 {
-                    File.Delete(cssPath);
+                    System.IO.File.Delete(cssPath);
                 }
             }
             
@@ -288,9 +288,9 @@ namespace PdfStandardDocument
             }
             finally
             {
-                if (File.Exists(cssPath))
+                if (System.IO.File.Exists(cssPath))
                 {
-                    File.Delete(cssPath);
+                    System.IO.File.Delete(cssPath);
                 }
             }
 
@@ -425,7 +425,7 @@ namespace PdfStandardDocument
         {
 			
 			// try using the given xsl file
-			if (!string.IsNullOrEmpty(DatasheetStylePath) && File.Exists(DatasheetStylePath))
+			if (!string.IsNullOrEmpty(DatasheetStylePath) && System.IO.File.Exists(DatasheetStylePath))
             {
                 // A configured stylesheet is used as-is. No font replacement is applied to it.
                 return DatasheetStylePath;
@@ -441,9 +441,9 @@ namespace PdfStandardDocument
 
             // Any earlier copy is removed first, so the file always holds the resource with the
             // font chosen for this language.
-            if (File.Exists(cssPath))
+            if (System.IO.File.Exists(cssPath))
             {
-                File.Delete(cssPath);
+                System.IO.File.Delete(cssPath);
             }
 
             var xslt = lampPdf
@@ -451,7 +451,7 @@ namespace PdfStandardDocument
                 : Properties.Resources.StandardDatasheetStyle;
             xslt = ReplaceXslFont(lcid, xslt);
 
-            File.WriteAllText(cssPath, xslt);
+            System.IO.File.WriteAllText(cssPath, xslt);
             return cssPath;
         }
 

@@ -476,6 +476,20 @@ namespace Structure
 
         #endregion
 
+        #region Manufacturer info
+
+        public int SaveManufacturerInformation(ManufacturerInfo manufInfo, bool transaction)
+        {
+            return _locator.Resolve<ManufacturerInfoRepository>().SaveManufacturerInformation(manufInfo, transaction);
+        }
+
+        public List<ManufacturerInfo> GetManufacturerInfoList(bool transaction)
+        {
+            return _locator.Resolve<ManufacturerInfoRepository>().GetManufacturerInfoList(transaction);
+        }
+
+        #endregion
+
         #region Files
 
         public File GetFile(int fileNodeID, bool transaction)

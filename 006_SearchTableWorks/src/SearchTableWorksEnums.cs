@@ -154,8 +154,8 @@ namespace SearchTableWorksEnums
         EanGtin = 47,
         EconomicUrbanVehicularProduct = 48,
         Efficacy = 49,
-        All = 50,
         NONE = 50,
+        All = 50,
         ElectricalCharacteristics = 51,
         ElectricalEfficency = 52,
         EnergyLabel = 53,
@@ -410,11 +410,11 @@ namespace SearchTableWorksEnums
     /// </summary>
     public enum SearchTableType
     {
-        Article = 0,
         PluginData = 0,
         StandardType = 0,
-        Lamp = 1,
+        Article = 0,
         Stripped = 1,
+        Lamp = 1,
         Both = 2
     }
 

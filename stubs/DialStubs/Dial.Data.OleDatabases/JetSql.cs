@@ -3,8 +3,9 @@
 // Only what SQLite reads otherwise is changed: "[Name:]" placeholders (and names JET takes as
 // parameters because no column has them) become positional SQLite parameters, one per distinct
 // name as JET binds them; "..." string literals; TOP n; DELETE * / T.* / DISTINCTROW; @@IDENTITY;
-// Left(), First(), LCase(), StrComp(); MSysObjects; JET column types and ALTER TABLE ... ADD
-// lists; index names, which JET keeps per table (stored as "Table.Index").
+// Left(), First(), LCase(), StrComp(); MSysObjects; "Table.Column" in UPDATE ... SET; JET column
+// types and ALTER TABLE ... ADD lists; index names, which JET keeps per table (stored as
+// "Table.Index").
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -26,6 +27,7 @@ namespace Dial.Data.OleDatabases
         private static readonly Regex Delete = new Regex(@"^\s*DELETE\s+(?:DISTINCTROW\s+)?(?:\*|([\w\[\]]+)\.\*)?\s*FROM\s+", RegexOptions.IgnoreCase);
         private static readonly Regex CreateTable = new Regex(@"^(\s*CREATE\s+TABLE\s+\S+\s*\()(.*)\)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex AddColumns = new Regex(@"^\s*ALTER\s+TABLE\s+(\S+)\s+ADD\s+(?:COLUMN\s+)?(.*?)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex Update = new Regex(@"^(\s*UPDATE\s+(\[[^\]]+\]|\w+)\s+SET\s+)(.*?)(\s+WHERE\s+.*)?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex CreateIndex = new Regex(@"^\s*CREATE\s+(UNIQUE\s+)?INDEX\s+(\[[^\]]+\]|\w+)\s+ON\s+(\[[^\]]+\]|\w+)", RegexOptions.IgnoreCase);
         private static readonly Regex ColumnDefinition = new Regex(@"^(\s*(?:\[[^\]]+\]|`[^`]+`|\w+)\s+)(\w+(?:\s*\(\s*\d+\s*\))?)(.*)$", RegexOptions.Singleline);
 
@@ -134,6 +136,14 @@ namespace Dial.Data.OleDatabases
                     : "DELETE FROM " + table + " WHERE rowid IN (SELECT " + table + ".rowid FROM " + rest + ")";
             }
 
+            // JET names the columns SET assigns with their table; SQLite takes them bare.
+            match = Update.Match(sql);
+            if (match.Success)
+            {
+                var setList = Regex.Replace(match.Groups[3].Value, @"(?<![\w\].])\[?" + Regex.Escape(PlainName(match.Groups[2].Value)) + @"\]?\.(?=[\[\w])", string.Empty, RegexOptions.IgnoreCase);
+                sql = match.Groups[1].Value + setList + match.Groups[4].Value;
+            }
+
             match = CreateTable.Match(sql);
             if (match.Success)
             {
@@ -215,6 +225,17 @@ namespace Dial.Data.OleDatabases
                 case OleDbType.Currency:
                 case OleDbType.Numeric:
                     return Convert.ToDouble(value, CultureInfo.CurrentCulture);
+                case OleDbType.Char:
+                case OleDbType.VarChar:
+                case OleDbType.VarWChar:
+                case OleDbType.WChar:
+                case OleDbType.LongVarChar:
+                case OleDbType.LongVarWChar:
+                case OleDbType.BSTR:
+                    // A text parameter takes an enum by its name, as OleDb converts it.
+                    if (value is Enum)
+                        return value.ToString();
+                    break;
             }
             if (value is DateTime)
                 return ToSqliteDate((DateTime)value);

@@ -1,0 +1,15 @@
+namespace PdfStandardDocument
+{
+    /// <summary>
+    /// The manufacturer block of a data sheet.
+    /// </summary>
+    public class ManuInfo
+    {
+        public string Name { get; set; }
+        public string Adress { get; set; }
+        public string Mail { get; set; }
+        public string DbVersion { get; set; }
+        public string Url { get; set; }
+        public byte[] Logo { get; set; }
+    }
+}

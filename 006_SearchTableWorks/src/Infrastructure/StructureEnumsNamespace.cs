@@ -1,9 +1,0 @@
-namespace Structure_Enums
-{
-    /// <summary>
-    /// SearchTableManager.cs imports this namespace; nothing of it is used.
-    /// </summary>
-    internal static class SearchTableWorksStructureEnumsNamespace
-    {
-    }
-}
