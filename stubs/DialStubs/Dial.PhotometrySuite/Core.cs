@@ -19,7 +19,7 @@ namespace Dial.PhotometrySuite.Core
         /// <summary>True for absolute photometry whose flux integral differs from the lamp flux by more than the relative tolerance.</summary>
         bool DoesIdOmegaDifferFromLampFlux(double tolerance);
 
-        /// <summary>Rescales the intensities of absolute photometry to the lamp flux; returns the ratio of flux integral to lamp flux found before.</summary>
+        /// <summary>Rescales the intensities of absolute photometry to the lamp flux; returns the ratio of flux integral to lamp flux after the correction.</summary>
         double CorrectITableInCaseOfAbsPhotometry(double tolerance);
     }
 
@@ -67,12 +67,11 @@ namespace Dial.PhotometrySuite.Core
 
         public double CorrectITableInCaseOfAbsPhotometry(double tolerance)
         {
-            var lor = Distribution.Lor;
             if (DoesIdOmegaDifferFromLampFlux(tolerance))
             {
-                Distribution.Scale(1 / lor);
+                Distribution.Scale(1 / Distribution.Lor);
             }
-            return lor;
+            return Distribution.Lor;
         }
     }
 }
