@@ -530,7 +530,7 @@ namespace StandardCatalogue {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to 13.
+        ///   Looks up a localized string similar to 11.
         /// </summary>
         internal static string constNormFontSize {
             get {

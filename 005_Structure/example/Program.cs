@@ -12,9 +12,10 @@ namespace CatalogueExample
 {
     /// <summary>
     /// The library's example: creates a catalogue database from the template and saves, through
-    /// DBA, three luminaires with a lamp, an equipment, photometry, a picture and texts in English
-    /// (2057) and German (1031), then reads them back and prints what the catalogue will show.
-    /// Usage: CatalogueExample.exe [path of the Catalogue.dxb to create]
+    /// DBA, the manufacturer's information and three luminaires with lamps, equipments,
+    /// photometry (LDT, one IES), a picture and texts in English (2057) and German (1031), then
+    /// reads them back and prints what the catalogue will show.
+    /// Usage: CatalogueExample.exe [path of the Catalogue.dxb to create, default .\Catalogue.dxb]
     /// </summary>
     internal static class Program
     {
@@ -32,25 +33,36 @@ namespace CatalogueExample
             dba.OpenDBConnection();
             try
             {
+                dba.SaveManufacturerInformation(CreateManufacturerInfo(), true);
+
+                LampGeometry led20 = SaveLamp(dba, "LED 20W", 2000, 20);
+                LampGeometry led35 = SaveLamp(dba, "LED 35W", 3500, 35);
                 var ids = new List<int>
                 {
                     SaveLuminaire(dba, "DL-100", "Downlight DL-100", "Einbaudownlight DL-100",
                         "Recessed LED downlight with a wide beam.", "LED-Einbaudownlight mit breiter Ausstrahlung.",
-                        "Sample.ldt", "LED 20W", 2000, 20, Color.SteelBlue),
+                        "Sample.ldt", led20, Color.SteelBlue),
                     SaveLuminaire(dba, "DL-200", "Downlight DL-200", "Einbaudownlight DL-200",
                         "Recessed LED downlight, IES photometry.", "LED-Einbaudownlight, Lichtverteilung als IES.",
-                        "Sample.ies", "LED 20W", 2000, 20, Color.DarkOrange),
+                        "Sample.ies", led20, Color.DarkOrange),
                     SaveLuminaire(dba, "PL-300", "Panel PL-300", "Panel PL-300",
                         "Surface-mounted LED panel.", "Aufbau-LED-Panel.",
-                        "Sample.ldt", "LED 35W", 3500, 35, Color.SeaGreen)
+                        "Sample.ldt", led35, Color.SeaGreen)
                 };
 
                 Console.WriteLine("Catalogue database: " + path);
+                foreach (ManufacturerInfo manufacturer in dba.GetManufacturerInfoList(true))
+                {
+                    Console.WriteLine("Manufacturer: " + manufacturer.GetName(0) + ", " + manufacturer.GetURL(0)
+                        + ", " + manufacturer.GetDescription(English) + " / " + manufacturer.GetDescription(German));
+                }
                 foreach (int id in ids)
                 {
                     PrintLuminaire(dba.GetLuminaireUsingFileCache(id, 0));
                 }
-                Console.WriteLine(dba.GetLuminaireTable().Rows.Count + " luminaires stored.");
+                Console.WriteLine();
+                Console.WriteLine(dba.GetLuminaireTable().Rows.Count + " luminaires and "
+                    + dba.GetLampList(0, true, false).Rows.Count + " lamps stored.");
             }
             finally
             {
@@ -59,14 +71,25 @@ namespace CatalogueExample
             return 0;
         }
 
+        private static ManufacturerInfo CreateManufacturerInfo()
+        {
+            var manufacturer = new ManufacturerInfo();
+            SetTexts(manufacturer.SetName, ManufacturerName, ManufacturerName, ManufacturerName);
+            SetTexts(manufacturer.SetDescription, "Example luminaires", "Example luminaires", "Beispielleuchten");
+            SetTexts(manufacturer.SetAdress, "1 Example Street, Exampletown", "1 Example Street, Exampletown", "Beispielstraße 1, Beispielstadt");
+            SetTexts(manufacturer.SetURL, "http://127.0.0.1/", "http://127.0.0.1/", "http://127.0.0.1/");
+            manufacturer.SetTranslationSavingMode(true);
+            Structure.File logo = DrawPicture("LOGO", Color.Goldenrod);
+            logo.FileCategory = (int)FileCategories.Media;
+            logo.NodeSubType = (int)NodeSubTypes.ManImageLogo;
+            manufacturer.SetLogo(0, logo);
+            return manufacturer;
+        }
+
         /// <summary>
-        /// Saves the lamp into the lamp pool first (the luminaire links it), then the luminaire:
-        /// its shape, a light-emitting surface holding the photometry and, below that, the
-        /// equipment with the lamp.
+        /// Lamps live in the lamp pool; luminaires only link them.
         /// </summary>
-        private static int SaveLuminaire(DBA dba, string number, string nameEnglish, string nameGerman,
-            string descriptionEnglish, string descriptionGerman, string photometryFile,
-            string lampName, double flux, double load, Color colour)
+        private static LampGeometry SaveLamp(DBA dba, string name, double flux, double load)
         {
             var lamp = new LampGeometry
             {
@@ -76,28 +99,36 @@ namespace CatalogueExample
                     ColorTemperature = "3000K", Manufacturer = ManufacturerName
                 }
             };
-            SetTexts(lamp.SetName, lampName, lampName, lampName);
+            SetTexts(lamp.SetName, name, name, name);
             SetTexts(lamp.SetLampColor, "3000K", "3000K", "3000K");
+            lamp.SetTranslationSavingMode(true);
             dba.SaveLamp(lamp, true);
             lamp.LinkOnly = true;
+            return lamp;
+        }
 
-            var equipment = new Equipment { NoLamps = 1, TotalLoad = load, SortNo = 0 };
+        /// <summary>
+        /// A luminaire: its shape, and a light-emitting surface holding the photometry with, below
+        /// it, the equipment and its lamp.
+        /// </summary>
+        private static int SaveLuminaire(DBA dba, string number, string nameEnglish, string nameGerman,
+            string descriptionEnglish, string descriptionGerman, string photometryFile, LampGeometry lamp, Color colour)
+        {
+            var equipment = new Equipment { NoLamps = 1, TotalLoad = lamp.LampData.Power, SortNo = 0 };
             var lampCombi = new GeometryCombi();
             lampCombi.Geometries.Add(equipment);
             lampCombi.Geometries.Add(lamp);
 
-            var surface = new PhotometricGeometry { LDC = ReadFile(photometryFile) };
+            var surface = new PhotometricGeometry { LDC = ReadFile(photometryFile), SizeX = 0.15, SizeY = 0.15 };
             surface.SetName(0, "LEO");
-            surface.SizeX = 0.15;
-            surface.SizeY = 0.15;
             var leoCombi = new GeometryCombi();
             leoCombi.Geometries.Add(surface);
             leoCombi.GeometryCombis.Add(lampCombi);
 
-            var shape = new Geometry { NodeType = (int)NodeTypes.Geometry, NodeSubType = (int)GeometrySubType.SHAPE };
-            shape.SizeX = 0.2;
-            shape.SizeY = 0.2;
-            shape.SizeZ = 0.1;
+            var shape = new Geometry
+            {
+                NodeType = (int)NodeTypes.Geometry, NodeSubType = (int)GeometrySubType.SHAPE, SizeX = 0.2, SizeY = 0.2, SizeZ = 0.1
+            };
 
             var luminaire = new Article
             {
@@ -105,13 +136,14 @@ namespace CatalogueExample
                 Manufacturer = ManufacturerName,
                 Status = ProductStatusEnum.Live,
                 Picture = DrawPicture(number, colour),
-                MountingNode = new Mounting { MountingType = 1, MountingHeight = 2.8, DefaultDistance = 0 }
+                MountingNode = new Mounting { MountingType = 1, MountingHeight = 2.8 }
             };
             luminaire.Geometries.Add(shape);
             luminaire.GeometryCombis.Add(leoCombi);
             SetTexts(luminaire.SetName, nameEnglish, nameEnglish, nameGerman);
             SetTexts(luminaire.SetNumber, number, number, number);
             SetTexts(luminaire.SetDescription, descriptionEnglish, descriptionEnglish, descriptionGerman);
+            luminaire.SetTranslationSavingMode(true);
             return dba.SaveSimpleLuminaire(luminaire, true);
         }
 
@@ -137,9 +169,9 @@ namespace CatalogueExample
         }
 
         /// <summary>
-        /// A small PNG: a coloured disc with the article number.
+        /// A small PNG: a coloured disc over the given text.
         /// </summary>
-        private static Structure.File DrawPicture(string number, Color colour)
+        private static Structure.File DrawPicture(string text, Color colour)
         {
             using (var bitmap = new Bitmap(160, 120))
             using (var graphics = Graphics.FromImage(bitmap))
@@ -149,11 +181,11 @@ namespace CatalogueExample
             {
                 graphics.Clear(Color.White);
                 graphics.FillEllipse(brush, 40, 10, 80, 80);
-                graphics.DrawString(number, font, Brushes.Black, 45, 95);
+                graphics.DrawString(text, font, Brushes.Black, 45, 95);
                 bitmap.Save(stream, ImageFormat.Png);
                 return new Structure.File(stream.ToArray())
                 {
-                    FileName = number + ".png",
+                    FileName = text + ".png",
                     FileCategory = (int)FileCategory.Picture
                 };
             }

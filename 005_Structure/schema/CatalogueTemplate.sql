@@ -157,7 +157,7 @@ INSERT INTO LanguageDependentInfoType (ID, Label, DialDefined) VALUES
     (39, 'RegionName', 1), (41, 'MountingType', 1), (42, 'OtherPart', 1), (43, 'ISeries', 1), (44, 'LuminarySymbol', 1),
     (45, 'AdditionalInformationViewSymbol', 1), (46, 'Group', 1), (47, 'WebPage', 1);
 INSERT INTO InformationType (ID, Label, DialDefined) VALUES
-    (1, 'Comment', 1), (2, 'SortNumber', 1), (3, 'InternalName', 1), (4, 'INFO_NOOFBULBS', 1), (5, 'TotalLoad', 1),
+    (1, 'Comment', 1), (2, 'SortNumber', 1), (19, 'InternalName', 1), (4, 'INFO_NOOFBULBS', 1), (5, 'TotalLoad', 1),
     (6, 'CountryCode', 1), (7, 'Others', 1), (8, 'Path', 1), (9, 'LanguageID', 1), (10, 'ProductTypeID', 1),
     (11, 'NominalVoltage', 1), (12, 'IkRating', 1), (13, 'ApplianceClass', 1), (14, 'ExpirationDate', 1),
     (15, 'Price', 1), (16, 'Currency', 1), (17, 'InternalMark', 1), (18, 'ArbSorting', 1), (20, 'LightingSchemeName', 1),

@@ -182,9 +182,9 @@ namespace SearchTableWorks
                     sortType = "Value ASC";
                     break;
                 case "System.Int32" :
-                    sb.Append("IdValue = ");
+                    sb.Append("Id = ");
                     sb.Append(entry.Value.ToString());
-                    sortType = "IdValue ASC";
+                    sortType = "Id ASC";
                     break;
             }
 

@@ -91,8 +91,8 @@ namespace SearchTableWorks
                 dba.OpenDBConnection();
                 return
                     dba.GetAccessoryCombinationsFromSelectedLuminaire(articleNodeId)
-                        .Select(accCombiId => new {accCombiId, accessNodeIds = dba.GetAccessoriesFromAccessoryCombination(accCombiId).Select(access => access.ArticleNodeId).ToList()})
-                        .SelectMany(x => x.accessNodeIds.Select(accessNodeId => new AccessoryAndCombiId(x.accCombiId, accessNodeId)))
+                        .Select(accCombiId => new {accCombiId, accessories = dba.GetAccessoriesFromAccessoryCombination(accCombiId)})
+                        .SelectMany(x => x.accessories.Select(accessory => new AccessoryAndCombiId(x.accCombiId, accessory)))
                         .ToList();
             }
             catch (Exception ex)

@@ -58,12 +58,12 @@ namespace PhotometryExport
                 };
 
                 var format = new GroupBox { Location = new Point(12, 46), Size = new Size(396, 50), Text = ExportFormatText };
-                var ldt = new RadioButton { Location = new Point(10, 20), AutoSize = true, Text = "LDT", Checked = PhotometryType == PhotometryType.LDT };
-                var ies = new RadioButton { Location = new Point(90, 20), AutoSize = true, Text = "IES", Checked = PhotometryType == PhotometryType.IES };
-                var original = new RadioButton { Location = new Point(170, 20), AutoSize = true, Text = NoConvTex, Checked = PhotometryType != PhotometryType.LDT && PhotometryType != PhotometryType.IES };
+                var ldt = new RadioButton { Location = new Point(10, 20), Width = 75, Text = "LDT", Checked = PhotometryType == PhotometryType.LDT };
+                var ies = new RadioButton { Location = new Point(90, 20), Width = 75, Text = "IES", Checked = PhotometryType == PhotometryType.IES };
+                var original = new RadioButton { Location = new Point(170, 20), Width = 215, Text = NoConvTex, Checked = PhotometryType != PhotometryType.LDT && PhotometryType != PhotometryType.IES };
                 format.Controls.AddRange(new Control[] { ldt, ies, original });
 
-                var rotate = new CheckBox { Location = new Point(12, 108), AutoSize = true, Text = "Rotate by 90°", Checked = RotateBy90 };
+                var rotate = new CheckBox { Location = new Point(12, 108), Width = 300, Text = "Rotate by 90°", Checked = RotateBy90 };
                 var ok = new Button { Location = new Point(252, 160), Width = 75, Text = OKText, DialogResult = DialogResult.OK, Enabled = !string.IsNullOrEmpty(folder.Text) };
                 var cancel = new Button { Location = new Point(333, 160), Width = 75, Text = CancelText, DialogResult = DialogResult.Cancel };
                 folder.TextChanged += (sender, e) => ok.Enabled = !string.IsNullOrEmpty(folder.Text);

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using PhotometryExport;
 using Structure;
+using StructureFile = Structure.File;
 using Xunit;
 
 namespace Tests.PhotometryExport
@@ -13,6 +14,7 @@ namespace Tests.PhotometryExport
     /// <summary>
     /// The exporter's file rules that need no database: telling formats apart and rewriting one LDT.
     /// </summary>
+    [Collection("PhotometryExport")]
     public class PhotometryFileTests
     {
         internal static readonly string ExampleFolder = FindExampleFolder();
@@ -27,9 +29,9 @@ namespace Tests.PhotometryExport
             return Path.Combine(dir.FullName, "005_Structure", "example");
         }
 
-        internal static Structure.File ReadExample(string name)
+        internal static StructureFile ReadExample(string name)
         {
-            return new Structure.File(System.IO.File.ReadAllBytes(Path.Combine(ExampleFolder, name))) { FileName = name };
+            return new StructureFile(System.IO.File.ReadAllBytes(Path.Combine(ExampleFolder, name))) { FileName = name };
         }
 
         internal static string NewFolder()
@@ -47,7 +49,7 @@ namespace Tests.PhotometryExport
             return new LampData { Lamp = lamp, Equip = new Equipment { NoLamps = noLamps, TotalLoad = load } };
         }
 
-        private static bool WriteLdt(Structure.File f, string folder, List<LampData> lamps, int rotation)
+        private static bool WriteLdt(StructureFile f, string folder, List<LampData> lamps, int rotation)
         {
             return PhotometryExporter.WritePhotometryToLDT(f, 0.12, 0.08, 0.3, 0.2, 0.05, 0.01, 0.02, 0.03, 0.04,
                 "Maker", "Spot 1", "SP-1", "spot", folder, lamps, false, 0, false, false, false, 0, 0, rotation, false, 0, false, false);
@@ -56,7 +58,7 @@ namespace Tests.PhotometryExport
         [Fact]
         public void TestPhotometryTellsTheFormatsApart()
         {
-            Func<string, PhotometryType> test = text => PhotometryExporter.TestPhotometry(new Structure.File(Encoding.ASCII.GetBytes(text)));
+            Func<string, PhotometryType> test = text => PhotometryExporter.TestPhotometry(new StructureFile(Encoding.ASCII.GetBytes(text)));
 
             Assert.Equal(PhotometryType.LDT, PhotometryExporter.TestPhotometry(ReadExample("Sample.ldt")));
             Assert.Equal(PhotometryType.IES, PhotometryExporter.TestPhotometry(ReadExample("Sample.ies")));
@@ -115,7 +117,7 @@ namespace Tests.PhotometryExport
                 "100", "0", "200", "0", "300", "0", "400", "0"
             }) + "\r\n";
             var folder = NewFolder();
-            Assert.True(WriteLdt(new Structure.File(Encoding.ASCII.GetBytes(text)) { FileName = "f.ldt" }, folder, new List<LampData> { Lamp("LED 10W", 1000, 10, 1, false) }, 90));
+            Assert.True(WriteLdt(new StructureFile(Encoding.ASCII.GetBytes(text)) { FileName = "f.ldt" }, folder, new List<LampData> { Lamp("LED 10W", 1000, 10, 1, false) }, 90));
 
             var lines = System.IO.File.ReadAllLines(Path.Combine(folder, "spot.ldt")).Where(l => l.Trim().Length > 0).ToList();
             var values = lines.Skip(lines.Count - 8).Select(l => double.Parse(l, CultureInfo.InvariantCulture)).ToList();

@@ -95,7 +95,8 @@ namespace NewDatabaseSupport
         /// <returns>True when the search table is there.</returns>
         public bool CheckAndBuildSearchTable(bool overwrite, bool alwaysRefill)
         {
-            if (!overwrite && this._searchTableManager.DoesTableExist(SearchTableName) && !this._searchTableManager.IsTableEmpty(SearchTableName))
+            bool tableExists = this._searchTableManager.DoesTableExist(SearchTableName);
+            if (!overwrite && tableExists && !this._searchTableManager.IsTableEmpty(SearchTableName))
             {
                 return true;
             }
@@ -111,12 +112,18 @@ namespace NewDatabaseSupport
             this._searchTableManager.OnFinished += onFinished;
             try
             {
-                this._searchTableManager.BuildSearchTableInDb(this._searchProfile.Languages, this._searchProfile.Criteria, overwrite, alwaysRefill);
+                // An empty table is made anew, since the build leaves an existing table's structure alone.
+                this._searchTableManager.BuildSearchTableInDb(this._searchProfile.Languages, this._searchProfile.Criteria, overwrite || tableExists, alwaysRefill);
 
-                // The build's end is reported through the message loop when there is one.
+                // On a window's thread the build's end comes through the message loop.
+                bool pumpMessages = SynchronizationContext.Current is WindowsFormsSynchronizationContext;
                 while (!finished)
                 {
-                    Application.DoEvents();
+                    if (pumpMessages)
+                    {
+                        Application.DoEvents();
+                    }
+
                     Thread.Sleep(20);
                 }
             }

@@ -33,9 +33,13 @@ namespace Structure.FixTools
          _pathToDatabase = pathToDatabaseToUpdate;
 
          _dba = new DBA(_pathToDatabase, false);
+         _dba.OpenDBConnection();
          // Nothing is changed when the search values table is empty or cannot be read.
          if (!InitRequiredData())
+         {
+            _dba.CloseDBConnection();
             return;
+         }
 
          var luminaireTable = _dba.GetLuminaireTable();
 
@@ -53,6 +57,7 @@ namespace Structure.FixTools
             if (ikRatingFixed || applianceClassFixed || ipRatingFixed)
                _dba.SaveSimpleLuminaire(article, false);
          }
+         _dba.CloseDBConnection();
       }
 
       /// <summary>

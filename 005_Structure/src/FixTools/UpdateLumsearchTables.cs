@@ -158,6 +158,8 @@ namespace Structure.FixTools
                 dba.ExecuteDBNonQuery("CREATE TABLE LS_AttributeText (AttributeID Long, LanguageID Long, DisplayName VarChar(255));");
                 dba.ExecuteDBNonQuery("CREATE TABLE LS_AttributeGroup (AttributeGroupID Long, ReplicationId VarChar(255), InternalName VarChar(255));");
                 dba.ExecuteDBNonQuery("CREATE TABLE LS_AttributeGroupText (AttributeGroupID Long, LanguageID Long, DisplayName VarChar(255));");
+                dba.ExecuteDBNonQuery("CREATE TABLE LS_AttributeTemplate (TemplateId Counter, Name VarChar(255));");
+                dba.ExecuteDBNonQuery("CREATE TABLE LS_AttributeTemplateValues (TemplateId Long, AttributeID Long, TextValue VarChar(255), MinValue Double, MaxValue Double, SingleValue Double);");
                 // LS_AttributeValues is never dropped, because it holds the article data being
                 // remapped; it is only created when absent.
                 if (!existingTablesList.Contains("LS_AttributeValues"))

@@ -1817,12 +1817,12 @@ namespace Structure.Repositories {
         public bool ImportEnums() {
             bool bSuccess = true;
             bSuccess &= ImportTableNames();//Table name
-            bSuccess &= ImportEnum(Enum.GetValues(typeof(StructureEnums.NodeTypes)), "NodeType");//Node type
-            bSuccess &= ImportEnum(Enum.GetValues(typeof(StructureEnums.NodeSubTypes)), "NodeSubType");//Node sub type
+            bSuccess &= ImportEnum(Enum.GetValues(typeof(StructureEnums.NodeTypes)).Cast<object>().Distinct().ToArray(), "NodeType");//Node type
+            bSuccess &= ImportEnum(Enum.GetValues(typeof(StructureEnums.NodeSubTypes)).Cast<object>().Distinct().ToArray(), "NodeSubType");//Node sub type
             // These two lookup tables also get a DialDefined column, set to 1 for every enum
             // value.
-            bSuccess &= ImportEnum(Enum.GetValues(typeof(StructureEnums.LanguageDependentInfoTypes)), "LanguageDependentInfoType", true);//Language dependent information types
-            bSuccess &= ImportEnum(Enum.GetValues(typeof(StructureEnums.InfoTypes)), "InformationType", true);
+            bSuccess &= ImportEnum(Enum.GetValues(typeof(StructureEnums.LanguageDependentInfoTypes)).Cast<object>().Distinct().ToArray(), "LanguageDependentInfoType", true);//Language dependent information types
+            bSuccess &= ImportEnum(Enum.GetValues(typeof(StructureEnums.InfoTypes)).Cast<object>().Distinct().ToArray(), "InformationType", true);
 
             return bSuccess;
         }
@@ -1839,7 +1839,7 @@ namespace Structure.Repositories {
             {
                 BeginTransaction();
                 ExecuteDBNonQuery("DELETE FROM TableName", null, true);
-                foreach (StructureEnums.TableNames tableName in Enum.GetValues(typeof(StructureEnums.TableNames)))
+                foreach (StructureEnums.TableNames tableName in Enum.GetValues(typeof(StructureEnums.TableNames)).Cast<StructureEnums.TableNames>().Distinct())
                 {
                     OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
                     parameters.Add(new OleDatabaseCommandParameter("[ID:]", OleDbType.Integer, (int)tableName));

@@ -102,7 +102,7 @@ namespace StructureEnums
         DCIP = 14,
         PhotometricMeasurementModule = 15,
         LampPhotometricMeasurementModule = 16,
-        LuminaireDataComment = 17,
+        LuminaireDataComment = 3,
         LUMSEARCHAPPLICATIONFILE = 29,
         ManImageLogo = 30,
         ManImagePictureLarge = 31,
@@ -192,8 +192,9 @@ namespace StructureEnums
         LUMsearchPDF = 28,
         AdditionalProdImage = 71,
         SketchImage = 72,
-        /// <summary>Compared with File.FileCategory, not with the sub type.</summary>
-        IESFile = 2
+        /// <summary>Compared with File.FileCategory, not with the sub type (Structure.FileCategories
+        /// holds 1 and 2, FileCategory.Mesh 3).</summary>
+        IESFile = 4
     }
 
     public enum FileSubTypeValues
@@ -317,7 +318,7 @@ namespace StructureEnums
     {
         Comment = 1,
         SortNumber = 2,
-        InternalName = 3,
+        InternalName = 19,
         INFO_NOOFBULBS = 4,
         TotalLoad = 5,
         INFO_TOTALLOAD = 5,
@@ -547,9 +548,9 @@ namespace StructureEnums
         MissingArticleUpdateGuidUnset = 2,
         MissingArticleUpdateGuidSet = 3,
         MissingArticleUpdateGuidCouldNotBeSet = 4,
-        FixMissingArticleUpdateGuidFailed = 5,
-        FixMissingArticleUpdateGuidSucceeded = 6,
-        AllUpdateGuidsAvailable = 7
+        FixMissingArticleUpdateGuidFailed = 4,
+        FixMissingArticleUpdateGuidSucceeded = 3,
+        AllUpdateGuidsAvailable = 2
     }
 
     public enum AccessoryType

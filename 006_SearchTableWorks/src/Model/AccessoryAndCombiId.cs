@@ -7,10 +7,10 @@ namespace SearchTableWorks.Model
     /// </summary>
     public class AccessoryAndCombiId
     {
-        public AccessoryAndCombiId(int combiId, int accessoryNodeId)
+        public AccessoryAndCombiId(int combiId, Accessory accessory)
         {
             CombiId = combiId;
-            Accessory = new Accessory { ID = accessoryNodeId };
+            Accessory = accessory;
         }
 
         public int CombiId { get; set; }

@@ -166,7 +166,7 @@ namespace Dial.Data.OleDatabases
         }
 
         /// <summary>
-        /// JET's Long and Int are SQLite's INTEGER (read back as Int32), Memo is TEXT.
+        /// JET's Long and Int are SQLite's INTEGER (read back as Int32), Memo is TEXT, Counter an autoincrement key.
         /// </summary>
         internal static string ColumnType(string jetType)
         {
@@ -177,6 +177,8 @@ namespace Dial.Data.OleDatabases
                     return "INTEGER";
                 case "MEMO":
                     return "TEXT";
+                case "COUNTER":
+                    return "INTEGER PRIMARY KEY AUTOINCREMENT";
                 default:
                     return jetType;
             }

@@ -38,6 +38,8 @@ namespace ModelText.ModelEditControl
 
         private readonly RichTextBox _view;
 
+        private string _rtf;
+
         public DomDocument domDocument { get; private set; }
 
         public ModelEdit(RichTextBox view)
@@ -45,6 +47,12 @@ namespace ModelText.ModelEditControl
             _view = view;
             domDocument = new DomDocument();
             _view.MouseUp += OnViewMouseUp;
+            // Mono drops the colours of text set while the box is hidden.
+            _view.VisibleChanged += delegate
+            {
+                if (_view.Visible && _rtf != null)
+                    _view.Rtf = _rtf;
+            };
         }
 
         public void openDocument(TextReader reader)
@@ -59,8 +67,9 @@ namespace ModelText.ModelEditControl
                 DomNodeList children = open.Count > 0 ? open.Peek().childNodes : domDocument.childNodes;
                 if (!token.Groups[2].Success)
                 {
-                    if (!IsHidden(open))
-                        text.Append(Regex.Replace(WebUtility.HtmlDecode(token.Value), @"\s+", " "));
+                    string words = Regex.Replace(WebUtility.HtmlDecode(token.Value), @"\s+", " ");
+                    if (!IsHidden(open) && !(words == " " && (text.Length == 0 || text[text.Length - 1] == '\n')))
+                        text.Append(words);
                     continue;
                 }
                 string tag = token.Groups[2].Value.ToLowerInvariant();
@@ -89,8 +98,18 @@ namespace ModelText.ModelEditControl
             while (open.Count > 0)
                 open.Pop().End = text.Length;
 
-            _view.Text = text.ToString().Trim('\n', ' ');
-            ShowLinks(domDocument.childNodes);
+                        var links = new List<DomElement>();
+            FindLinks(domDocument.childNodes, links);
+            var rtf = new StringBuilder(@"{\rtf1\ansi{\colortbl ;\red0\green0\blue255;}");
+            for (int i = 0; i <= text.Length; i++)
+            {
+                foreach (DomElement link in links)
+                    rtf.Append(link.End == i ? "}" : string.Empty).Append(link.Start == i ? @"{\cf1 " : string.Empty);
+                if (i < text.Length)
+                    rtf.Append(text[i] == '\n' ? @"\par " : text[i] == '\\' || text[i] == '{' || text[i] == '}' ? "\\" + text[i] : text[i] > 127 ? @"\u" + (int)text[i] + "?" : text[i].ToString());
+            }
+            _rtf = rtf.Append('}').ToString();
+            _view.Rtf = _rtf;
         }
 
         private static DomElement FindOpen(Stack<DomElement> open, string tag)
@@ -109,18 +128,15 @@ namespace ModelText.ModelEditControl
             return false;
         }
 
-        private void ShowLinks(DomNodeList nodes)
+        private static void FindLinks(DomNodeList nodes, List<DomElement> links)
         {
             foreach (DomElement element in nodes.elements)
             {
-                if (element.tagName == "a" && element.getAttribute("href") != null && element.End > element.Start && element.End <= _view.TextLength)
-                {
-                    _view.Select(element.Start, element.End - element.Start);
-                    _view.SelectionColor = Color.Blue;
-                }
-                ShowLinks(element.childNodes);
+                if (element.tagName == "a" && element.getAttribute("href") != null && element.End > element.Start)
+                    links.Add(element);
+                else
+                    FindLinks(element.childNodes, links);
             }
-            _view.Select(0, 0);
         }
 
         private void OnViewMouseUp(object sender, MouseEventArgs e)
