@@ -739,7 +739,7 @@ namespace StandardCatalogue {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The catalogue could not be loaded.\nPlease install the catalogue again..
+        ///   Looks up a localized string similar to The catalogue could not be loaded. Please install the catalogue again..
         /// </summary>
         internal static string errorLoadFailMsg {
             get {

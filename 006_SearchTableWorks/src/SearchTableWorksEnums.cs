@@ -9,10 +9,10 @@ namespace SearchTableWorksEnums
     /// </summary>
     public enum ProductParts
     {
-        None = 0,
+        ARTICLE = 0,
+        Article = 0,
         Accessory = 1,
-        Article = 2,
-        ARTICLE = 2,
+        None = 2,
         ArticleAccessories = 3,
         ArticleCertificates = 4,
         ArticleCompatibleLamp = 5,
@@ -152,7 +152,7 @@ namespace SearchTableWorksEnums
         DesignNumber = 45,
         EAN = 46,
         EanGtin = 47,
-        EconomicUrbanVehicularProduct = 48,
+        Id = 48,
         Efficacy = 49,
         NONE = 50,
         All = 50,
@@ -188,7 +188,7 @@ namespace SearchTableWorksEnums
         FocusShape = 80,
         GroupNumber = 81,
         Height = 82,
-        Id = 83,
+        EconomicUrbanVehicularProduct = 83,
         ILCOS = 84,
         Image1 = 85,
         Image2 = 86,
