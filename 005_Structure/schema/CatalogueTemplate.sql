@@ -133,7 +133,7 @@ INSERT INTO NodeSubType (ID, Label) VALUES
     (5, 'FilterGeometry'), (6, 'DatabaseLabel'), (7, 'UserDefined'), (8, 'NotAssigned'), (9, 'LUMSEARCHAPPLICATION'),
     (10, 'LampType'), (11, 'MountingPlace'), (12, 'DirectionalityClassification'), (13, 'Adjustability'),
     (14, 'DCIP'), (15, 'PhotometricMeasurementModule'), (16, 'LampPhotometricMeasurementModule'),
-    (17, 'LuminaireDataComment'), (29, 'LUMSEARCHAPPLICATIONFILE'), (30, 'ManImageLogo'), (31, 'ManImagePictureLarge'),
+    (29, 'LUMSEARCHAPPLICATIONFILE'), (30, 'ManImageLogo'), (31, 'ManImagePictureLarge'),
     (32, 'ManImagePicture2'), (33, 'ManImagePicture3'), (34, 'ManImagePicture4'), (35, 'ManImagePicture5'),
     (36, 'PictureGroup'), (37, 'CalculationRelevantName'), (38, 'CalculationInformation'), (39, 'ArticleEAN'),
     (40, 'VariantOption'), (41, 'ArticleOption'), (42, 'CompatibleLamp'), (43, 'DocumentPath'), (44, 'EMAttachment'),
@@ -177,3 +177,15 @@ INSERT INTO InformationType (ID, Label, DialDefined) VALUES
     (111, 'Ldt3_1', 1), (112, 'Ldt3_2', 1), (113, 'Ldt3_3', 1), (114, 'Ldt3_4', 1), (115, 'Ldt3_5', 1),
     (116, 'Ldt4_1', 1), (117, 'Ldt4_2', 1), (118, 'Ldt4_3', 1), (119, 'Ldt4_4', 1), (120, 'Ldt4_5', 1),
     (121, 'Ldt4_6', 1), (122, 'Ldt4_7', 1);
+
+-- The predefined mounting types (DialDefined 1) MountingRepository reads: one MountingTypeMapping row
+-- per type, its LanguageDependentInfoID naming LanguageDependentInfo rows of type 41 (MountingType)
+-- in languages 0, 2057 and 1031. DialuxID is the host program's mounting mode, a power of two as
+-- 002 and 008 read it (16 suspended, 4 and 64 wall); 8 and 32 are chosen for recessed and surface.
+INSERT INTO MountingTypeMapping (ID, DialuxID, LanguageDependentInfoID, DialDefined) VALUES
+    (1, 8, 1, 1), (2, 32, 2, 1), (3, 16, 3, 1), (4, 64, 4, 1);
+INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES
+    (1, 0, 1, 41, 'Recessed'), (1, 2057, 1, 41, 'Recessed'), (1, 1031, 1, 41, 'Einbau'),
+    (2, 0, 1, 41, 'Surface'), (2, 2057, 1, 41, 'Surface'), (2, 1031, 1, 41, 'Anbau'),
+    (3, 0, 1, 41, 'Suspended'), (3, 2057, 1, 41, 'Suspended'), (3, 1031, 1, 41, 'Abgehängt'),
+    (4, 0, 1, 41, 'Wall'), (4, 2057, 1, 41, 'Wall'), (4, 1031, 1, 41, 'Wand');

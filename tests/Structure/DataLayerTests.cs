@@ -220,6 +220,7 @@ namespace Tests.StructureData
                 Assert.Equal(2.5, mounting.MountingHeight);
                 Assert.Equal(1.5, mounting.DefaultDistance);
                 Assert.Equal(1, mounting.DialDefined);
+                Assert.Equal("Abgehängt", dba.GetMountingTypeName(mounting.MountingType, mounting.DialDefined, German));
                 Assert.Equal(StructureEnums.NodeTypes.Mounting, dba.GetSubNodes(id, true).Single(n => n.Id == mounting.ID).Type);
             }
         }
