@@ -640,9 +640,7 @@ namespace StandardCatalogue
                 {
                     if (IsInRectangle(area, new Point(args.X, args.Y)))
                     {
-                        Process process = new Process();
-                        process.StartInfo = new ProcessStartInfo(area.URL);
-                        process.Start();
+                        CUtilities.StartApplication(area.URL, string.Empty, CUtilities.WindowStyle.Norm, false, false);
                         return;
                     }
                 }
@@ -1040,11 +1038,11 @@ namespace StandardCatalogue
                     DataGridViewRow data = this.dgvUpdate.Rows[i];
                     if (data.Cells[5].Value == null || data.Cells[6].Value == null)
                     {
-                        data.Cells[4] = new DataGridViewTextBoxCell { Value = "-" };
+                        ReplaceCell(data, 4, new DataGridViewTextBoxCell { Value = "-" });
                         continue;
                     }
 
-                    data.Cells[4] = new DataGridViewLinkCell { Value = tableLines[i][4] };
+                    ReplaceCell(data, 4, new DataGridViewLinkCell { Value = tableLines[i][4] });
                     this.SetDatabaseUpdateAvailable(true);
                 }
             }
@@ -1617,7 +1615,7 @@ namespace StandardCatalogue
                     }
                 }
 
-                ldtExporter.ExportPhotometries(selectedArticles, 0, this._photometricFolderBrowser.FolderPath, CatalogueResource.constManufName, this._photometricFolderBrowser.PhotometryType, this._photometricFolderBrowser.RotateBy90);
+                ldtExporter.ExportPhotometries(selectedArticles, 0, this._photometricFolderBrowser.FolderPath, CatalogueResource.constManufName, this._photometricFolderBrowser.PhotometryType, rotateIES: this._photometricFolderBrowser.RotateBy90);
                 this.Cursor = Cursors.Default;
             }
         }
@@ -1973,7 +1971,7 @@ namespace StandardCatalogue
                 retVal[2] = true;
                 retVal[3] = updateSize;
                 retVal[4] = CatalogueResource.Download;
-                retVal[5] = databaseInfo.Path;
+                retVal[5] = Path.GetDirectoryName(databaseInfo.Path);
                 retVal[6] = databaseInfo.UpdateIndexUrl;
                 return retVal;
             }
@@ -2090,7 +2088,7 @@ namespace StandardCatalogue
 
         private void lblUpdateAll_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            var startupArguments = Environment.GetCommandLineArgs();
+            var startupArguments = Environment.GetCommandLineArgs().Skip(1);
             var startArgs = startupArguments.Any() ? startupArguments.Aggregate((cur, nxt) => cur + string.Format(" \"{0}\"", nxt)) : string.Empty;
 
             var registryCatalogueInfo = this._registryManager.GetCatalogueInfo();

@@ -189,8 +189,8 @@ namespace PdfStandardDocument
 
             try
             {
-                // Opens the PDF with the program registered for the file type.
-                new Process { StartInfo = { FileName = fileName } }.Start();
+                // Opens the PDF with the program registered for the file type; Mono opens no file itself, so on Unix through xdg-open.
+                new Process { StartInfo = Environment.OSVersion.Platform == PlatformID.Unix ? new ProcessStartInfo("xdg-open", "\"" + fileName + "\"") : new ProcessStartInfo(fileName) }.Start();
             }
             catch (Exception ex)
             {

@@ -101,35 +101,45 @@ namespace NewDatabaseSupport
                 return true;
             }
 
-            var finished = false;
             var result = NonQueryResult.fail;
-            RunWorkerCompletedEventHandler onFinished = (sender, e) =>
+            using (var finished = new ManualResetEventSlim())
             {
-                result = e.Error == null && e.Result is NonQueryResult ? (NonQueryResult)e.Result : NonQueryResult.fail;
-                finished = true;
-            };
-
-            this._searchTableManager.OnFinished += onFinished;
-            try
-            {
-                // An empty table is made anew, since the build leaves an existing table's structure alone.
-                this._searchTableManager.BuildSearchTableInDb(this._searchProfile.Languages, this._searchProfile.Criteria, overwrite || tableExists, alwaysRefill);
-
-                // On a window's thread the build's end comes through the message loop.
-                bool pumpMessages = SynchronizationContext.Current is WindowsFormsSynchronizationContext;
-                while (!finished)
+                RunWorkerCompletedEventHandler onFinished = (sender, e) =>
                 {
-                    if (pumpMessages)
+                    result = e.Error == null && e.Result is NonQueryResult ? (NonQueryResult)e.Result : NonQueryResult.fail;
+                    finished.Set();
+                };
+
+                // The build reports its end through the current synchronization context. Mono's window context
+                // posts to the first window thread of the process, so the build starts without one and ends on
+                // a pool thread; a window's thread meanwhile keeps its messages going.
+                SynchronizationContext context = SynchronizationContext.Current;
+                this._searchTableManager.OnFinished += onFinished;
+                try
+                {
+                    SynchronizationContext.SetSynchronizationContext(null);
+                    try
                     {
-                        Application.DoEvents();
+                        // An empty table is made anew, since the build leaves an existing table's structure alone.
+                        this._searchTableManager.BuildSearchTableInDb(this._searchProfile.Languages, this._searchProfile.Criteria, overwrite || tableExists, alwaysRefill);
+                    }
+                    finally
+                    {
+                        SynchronizationContext.SetSynchronizationContext(context);
                     }
 
-                    Thread.Sleep(20);
+                    while (!finished.Wait(20))
+                    {
+                        if (context is WindowsFormsSynchronizationContext)
+                        {
+                            Application.DoEvents();
+                        }
+                    }
                 }
-            }
-            finally
-            {
-                this._searchTableManager.OnFinished -= onFinished;
+                finally
+                {
+                    this._searchTableManager.OnFinished -= onFinished;
+                }
             }
 
             return result == NonQueryResult.ok && this._searchTableManager.DoesTableExist(SearchTableName);

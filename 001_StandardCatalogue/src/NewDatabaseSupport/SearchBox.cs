@@ -4,7 +4,7 @@ namespace NewDatabaseSupport
     using SearchTableWorksEnums;
 
     /// <summary>
-    /// A search box of the SearchContainer: lists the values of one product part and category of
+    /// A search box of the SearchContainer: lists the values of one category of
     /// the search table; numeric categories are compared and sorted as numbers, the others as text.
     /// </summary>
     public class SearchBox : ComboBox

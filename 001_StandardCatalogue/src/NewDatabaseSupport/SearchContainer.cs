@@ -43,9 +43,18 @@ namespace NewDatabaseSupport
             this._filling = true;
             try
             {
+                // Dropped before any box is filled, so that no box is narrowed by a choice about to go.
+                if (clearSelection)
+                {
+                    foreach (SearchBox box in this.SearchBoxes)
+                    {
+                        box.IsSelected = false;
+                    }
+                }
+
                 foreach (SearchBox box in this.SearchBoxes)
                 {
-                    object selected = box.IsSelected && !clearSelection ? box.SelectedItem : string.Empty;
+                    object selected = box.IsSelected ? box.SelectedItem : string.Empty;
                     box.IsSelected = !string.Empty.Equals(selected);
 
                     HashSet<int> ids = this.GetRemainingIds(box);
@@ -128,9 +137,9 @@ namespace NewDatabaseSupport
                 return Enumerable.Empty<DataRow>();
             }
 
-            string productPart = box.ProductPart.ToString();
+            // By category alone: the form's designer sets product parts (General, DX_Article) that the search table never holds.
             string category = box.Category.ToString();
-            return this.SearchTable.Rows.Cast<DataRow>().Where(row => row["ProductPart"].ToString() == productPart && row["Category"].ToString() == category);
+            return this.SearchTable.Rows.Cast<DataRow>().Where(row => row["Category"].ToString() == category);
         }
 
         /// <summary>
