@@ -1145,11 +1145,13 @@ namespace StandardCatalogue
                             case "articlename":
                             case "producttext.articlename":
                             case "article_name":
+                            case "article_articlename":
                                 dataGridViewColumn.HeaderText = CatalogueResource.ResultArticleNameColumnText;
                                 break;
                             case "articleno":
                             case "producttext.articleno":
                             case "article_number":
+                            case "article_articlenumber":
                                 dataGridViewColumn.HeaderText = CatalogueResource.ResultArticleNoColumnText;
                                 break;
                             case "orderno":
@@ -1182,6 +1184,7 @@ namespace StandardCatalogue
                             case "mountingtypetext":
                             case "mountingtype.text as mountingtext":
                             case "article_mountingtype":
+                            case "article_mountingtypes":
                                 dataGridViewColumn.HeaderText = CatalogueResource.ResultMountingColumnText;
                                 break;
                             case "article_dcmountingtype":

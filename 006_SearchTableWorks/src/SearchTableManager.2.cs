@@ -79,8 +79,8 @@ namespace SearchTableWorks
             }
             else
             {
-                // True unless PreFilterDbTable reports ERROR.
-                result = PreFilterDbTable(lcid) != QueryResult.ERROR;
+                // True unless PreFilterDbTable reports ERROR; an overwrite asked for reaches its zip.
+                result = PreFilterDbTable(lcid, overrideExistent) != QueryResult.ERROR;
             }
 
             return result;

@@ -119,7 +119,7 @@ namespace SearchTableWorks
         }
         #endregion
 
-        private QueryResult PreFilterDbTable(int langId)
+        private QueryResult PreFilterDbTable(int langId, bool overrideExistent = false)
         {
             QueryResult returnValue = QueryResult.Error;
             #region check for database connection opened or not and open the connection
@@ -156,7 +156,7 @@ namespace SearchTableWorks
                         // compares against it to avoid querying again.
                         LangId = langId;
                         //Create the fastWriter of lampeditor.dat(langIndex).xml(like) table.
-                        WriteLanguageDependendXmlTable(langId, false);
+                        WriteLanguageDependendXmlTable(langId, overrideExistent);
                         #endregion
                     }
                     else

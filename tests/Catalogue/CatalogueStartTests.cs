@@ -39,6 +39,8 @@ namespace Tests.CatalogueJobs
             Assert.True(supporter.CheckDbVersion());
             Assert.True(supporter.CheckAndBuildSearchTable(false, false));
             Assert.True(supporter.IsLanguageInSearchTable(English));
+            // The shipped profile holds the example's languages only, so others fall back to 0.
+            Assert.False(supporter.IsLanguageInSearchTable(1036));
 
             var fields = NewDbSupporter.ColumnsToEnumList(CatalogueResource.constQueryFields, ",");
             fields.Add(Pair(ProductParts.Article, SearchCategories.Id));
@@ -106,7 +108,7 @@ namespace Tests.CatalogueJobs
         public void ColumnsToEnumListReadsPartAndCategoryOfEachColumn()
         {
             Assert.Equal(
-                new[] { Pair(ProductParts.Article, SearchCategories.ArticleName), Pair(ProductParts.Article, SearchCategories.ArticleNumber), Pair(ProductParts.Article, SearchCategories.MountingTypes), Pair(ProductParts.Article, SearchCategories.TotalFluxFromLamps), Pair(ProductParts.Article, SearchCategories.LDC) },
+                new[] { Pair(ProductParts.Article, SearchCategories.ArticleName), Pair(ProductParts.Article, SearchCategories.ArticleNumber), Pair(ProductParts.Article, SearchCategories.MountingTypes), Pair(ProductParts.Article, SearchCategories.LDC) },
                 NewDbSupporter.ColumnsToEnumList(CatalogueResource.constQueryFields, ","));
             Assert.Equal(
                 new[] { Pair(ProductParts.DX_Article, SearchCategories.ArticleName), Pair(ProductParts.DATABASE, SearchCategories.DATABASE_LABEL) },

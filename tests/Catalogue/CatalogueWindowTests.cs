@@ -52,6 +52,9 @@ namespace Tests.CatalogueJobs
             Assert.Equal(CatalogueResource.WindowTitle, _window.Do(() => _window.Catalogue.Text));
             Assert.Equal(Tabs.Search, _window.Get<Tabs>("_currentTab"));
             Assert.Equal("Found 3 of 3", Found);
+            Assert.Equal(
+                new[] { CatalogueResource.ResultArticleNameColumnText, CatalogueResource.ResultArticleNoColumnText, CatalogueResource.ResultMountingColumnText },
+                _window.Do(() => _window.Grid.Columns.Cast<DataGridViewColumn>().Where(column => column.Visible).Select(column => column.HeaderText).ToArray()));
             Assert.Equal(3, Query(Path.Combine(_window.Folder, "Database", "Catalogue.dxb"), "SELECT DISTINCT ArticleNodeId FROM SearchTable").Rows.Count);
             Assert.Equal(new object[] { string.Empty, "Recessed" }, Items("searchBox3"));
         }

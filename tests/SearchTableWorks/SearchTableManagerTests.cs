@@ -175,6 +175,20 @@ namespace Tests.SearchTableWorks
         }
 
         [Fact]
+        public void BuildingAnewOverwritesTheCache()
+        {
+            BuildArticles();
+            Query(_path, dba => dba.ExecuteDBNonQuery("UPDATE LanguageDependentInfo SET Content = 'Downlight DL-200 Mk2' WHERE Content = 'Downlight DL-200'"));
+            BuildArticles();
+
+            using (var manager = new SearchTableManager(_path, string.Empty, SearchTableType.Article))
+            {
+                Assert.True(manager.ReadLanguageDependendXmlTable(English));
+                Assert.Contains("Downlight DL-200 Mk2", manager.SearchTable.Rows.Cast<DataRow>().Select(row => row["Value"] as string));
+            }
+        }
+
+        [Fact]
         public void TellsTheLanguagesOfTheTable()
         {
             BuildArticles();
