@@ -44,7 +44,7 @@ namespace Tests.CatalogueActions
                 Directory.Delete(_window.Inbox, true);
             }
             _window.HostRunning = false;
-            _window.Select("DL-100", "PL-300");
+            _window.Select("DL-100", "DL-200", "PL-300");
             _window.Click("pbUseArticleInDx");
             Assert.False(Directory.Exists(_window.Inbox));
 
@@ -53,14 +53,14 @@ namespace Tests.CatalogueActions
             {
                 _window.Click("pbUseArticleInDx");
                 var products = Directory.GetFiles(_window.Inbox, "*.xml").Select(XElement.Load).ToList();
-                Assert.Equal(new[] { "Downlight DL-100", "Panel PL-300" }, products.Select(product => product.Element("ArticleName").Value).OrderBy(name => name));
-                Assert.Equal(new[] { "2000", "3500" }, products.Select(product => (string)product.Descendants("LampData").Single().Attribute("Flux")).OrderBy(flux => flux));
+                Assert.Equal(new[] { "Downlight DL-100", "Downlight DL-200", "Panel PL-300" }, products.Select(product => product.Element("ArticleName").Value).OrderBy(name => name));
+                Assert.Equal(new[] { "2000", "2000", "3500" }, products.Select(product => (string)product.Descendants("LampData").Single().Attribute("Flux")).OrderBy(flux => flux));
                 Assert.All(products, product => Assert.StartsWith("Example Lighting", Encoding.ASCII.GetString(Convert.FromBase64String(product.Descendants("Photometry").Single().Value))));
 
                 // A plain double-click on a row sends the selection as well.
                 int rowTop = _window.Do(() => _window.Grid.GetRowDisplayRectangle(0, true).Top);
                 _window.Raise(_window.Grid, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 5, rowTop + 5, 0));
-                Assert.Equal(4, Directory.GetFiles(_window.Inbox, "*.xml").Length);
+                Assert.Equal(6, Directory.GetFiles(_window.Inbox, "*.xml").Length);
             }
             finally
             {

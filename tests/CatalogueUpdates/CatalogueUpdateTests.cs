@@ -129,6 +129,7 @@ namespace Tests.CatalogueUpdates
             Assert.Equal(new FileInfo(Path.Combine(server, package.OriginUri)).Length, package.OriginFileSize);
             var release = (CatalogueUpdateReleaseInformation)DataStreamUtilities.Deserialize(File.ReadAllBytes(Path.Combine(server, "ReleaseInformation.xml")));
             Assert.True(new Version(release.Version) > typeof(Catalogue).Assembly.GetName().Version);
+            Assert.Equal(new FileInfo(Path.Combine(server, release.UpdateFiles.Single().OriginUri)).Length, release.UpdateFiles.Single().OriginFileSize);
             Assert.Throws<SerializationException>(() => DataStreamUtilities.Deserialize(Encoding.UTF8.GetBytes("no XML")));
             Assert.Throws<SerializationException>(() => DataStreamUtilities.Deserialize(Encoding.UTF8.GetBytes("<Unknown />")));
         }

@@ -74,11 +74,13 @@ namespace Tests.PhotometryExport
             var folder = PhotometryFileTests.NewFolder();
             var exporter = new PhotometryExporter(_database);
 
-            Assert.Equal(2, exporter.ExportPhotometries(Ids("DL-100", "PL-300"), 0, folder, Manufacturer, PhotometryType.LDT, rotateIES: false));
+            Assert.Equal(3, exporter.ExportPhotometries(Ids("DL-100", "DL-200", "PL-300"), 0, folder, Manufacturer, PhotometryType.LDT, rotateIES: false));
 
             Assert.Empty(exporter.Errors);
-            Assert.Equal(new[] { FileName("DL-100"), FileName("PL-300") }, exporter.ExportedPhotometries);
-            Assert.Equal(2, Directory.GetFiles(folder).Length);
+            Assert.Equal(new[] { FileName("DL-100"), FileName("DL-200"), FileName("PL-300") }, exporter.ExportedPhotometries);
+            Assert.Equal(3, Directory.GetFiles(folder).Length);
+            // DL-200's IES intensities (cd at 2000 lm) in cd/klm, after 42 header lines, one C angle and seven gamma angles.
+            Assert.Equal(new[] { "255", "246", "221", "180", "128", "66", "0" }, System.IO.File.ReadAllLines(Path.Combine(folder, FileName("DL-200") + ".ldt")).Skip(50).Take(7));
             var panel = System.IO.File.ReadAllLines(Path.Combine(folder, FileName("PL-300") + ".ldt"));
             Assert.Equal(Manufacturer, panel[0]);
             Assert.Equal("Panel PL-300", panel[8]);

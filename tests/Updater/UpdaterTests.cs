@@ -93,6 +93,18 @@ namespace Tests.Updater
         }
 
         [Fact]
+        public void U1_TheProgramUpdateDownloadsAndStartsTheSetup()
+        {
+            string database = this.PathOf("Catalogue.dxb");
+            File.WriteAllText(database, "database");
+
+            this.Run(this.Arguments(this.CatalogueStandIn(), database, "null", "0"));
+
+            Assert.Equal(Resources.StatusSetupStarted, this._status.Last());
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(this.PathOf("Updates/CatalogueSetup.log")), 10000));
+        }
+
+        [Fact]
         public void U2_UpdatesEveryDatabaseOfTheUpdateXmlAndRestartsTheCatalogueOnce()
         {
             var databases = new[] { "a", "b" }.Select(name =>

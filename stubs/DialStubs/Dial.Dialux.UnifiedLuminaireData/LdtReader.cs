@@ -1,11 +1,12 @@
 // Stand-in for the host program's ULD COM library (Dial.Dialux.UnifiedLuminaireData): reads an
-// EULUMDAT (LDT) file, through the photometry stand-ins' shared reader, into a product with one data
-// item and one LEO, as the host's loader does. Lengths in the file are millimetres, the ULD's
-// metres. IES, TM-14 and LTLI are converted by the host program only: this stand-in throws
-// NotSupportedException for them.
+// EULUMDAT (LDT) or IES file, through the photometry stand-ins' shared reader (which turns IES into
+// LDT), into a product with one data item and one LEO, as the host's loader does. Lengths in the
+// file are millimetres, the ULD's metres. TM-14 and LTLI are converted by the host program only:
+// this stand-in throws NotSupportedException for them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text;
 using System.Xml.Linq;
 using Dial.PhotometrySuite.Core;
 
@@ -13,23 +14,24 @@ namespace Dial.Dialux.UnifiedLuminaireData
 {
     internal static class LdtReader
     {
-        private const string NoLdt = "The data is no LDT file; other photometry formats are converted by the host program only.";
+        private const string NoLdt = "The data is no LDT or IES file; other photometry formats are converted by the host program only.";
 
         internal static XElement ReadProduct(byte[] content)
         {
             try
             {
                 var distribution = LightDistribution.Read(content);
-                if (!distribution.IsIes)
+                if (distribution.IsIes)
                 {
-                    return ReadProduct(content, distribution.Header);
+                    distribution = distribution.ToLdt();
+                    content = Encoding.GetEncoding(28591).GetBytes(distribution.ToText());
                 }
+                return ReadProduct(content, distribution.Header);
             }
             catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException)
             {
                 throw new NotSupportedException(NoLdt, e);
             }
-            throw new NotSupportedException(NoLdt);
         }
 
         private static XElement ReadProduct(byte[] content, List<string> lines)

@@ -1,6 +1,6 @@
 // Stand-in for the host program's ULD COM library (Dial.Dialux.UnifiedLuminaireData): a
-// light-emitting object (LEO) with its surface, place, photometry (the LDT bytes it was loaded
-// from) and lamp data.
+// light-emitting object (LEO) with its surface, place, photometry (the LDT bytes it was loaded from
+// or turned into) and lamp data.
 using System;
 using System.Linq;
 using System.Xml.Linq;
@@ -163,7 +163,7 @@ namespace Dial.Dialux.UnifiedLuminaireData
         }
 
         /// <summary>
-        /// Replaces this LEO by the first one in the data: XML saved by this library, or an LDT
+        /// Replaces this LEO by the first one in the data: XML saved by this library, or an LDT or IES
         /// file, whose surface, heights, light output ratio, lamp sets and bytes it takes.
         /// </summary>
         public void LoadFromSafearray(ref object data)

@@ -1,6 +1,6 @@
 // Stand-in for the host program's ULD COM library (Dial.Dialux.UnifiedLuminaireData): the ULD
 // product (a luminaire with its data items, LEOs, lamps and filters). SaveSafeArray gives the
-// product as UTF-8 XML; LoadFromSafearray reads that XML back, or an LDT file.
+// product as UTF-8 XML; LoadFromSafearray reads that XML back, or an LDT or IES file.
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -155,7 +155,7 @@ namespace Dial.Dialux.UnifiedLuminaireData
         }
 
         /// <summary>
-        /// Replaces this product by the one in the data: XML saved by SaveSafeArray, or an LDT
+        /// Replaces this product by the one in the data: XML saved by SaveSafeArray, or an LDT or IES
         /// file (one data item with one LEO). Other formats throw NotSupportedException.
         /// </summary>
         public void LoadFromSafearray(ref object data)

@@ -24,7 +24,7 @@ namespace Dial.Dialux.UnifiedLuminaireData
         public object Product { get; set; }
 
         /// <summary>
-        /// Reads a product saved by this library, or an LDT file; see ProductClass.LoadFromSafearray.
+        /// Reads a product saved by this library, or an LDT or IES file; see ProductClass.LoadFromSafearray.
         /// </summary>
         public object CreateFromSafearray(ref object data)
         {

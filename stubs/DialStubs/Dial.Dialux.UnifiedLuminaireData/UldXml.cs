@@ -115,7 +115,7 @@ namespace Dial.Dialux.UnifiedLuminaireData
 
         /// <summary>
         /// Reads the first element of the given name from bytes that this library saved (XML) or
-        /// from an LDT file; other photometry formats are not read by this stand-in.
+        /// from an LDT or IES file; other photometry formats are not read by this stand-in.
         /// </summary>
         internal static XElement Load(object safearray, string name)
         {

@@ -3,6 +3,7 @@
 // and IESNA LM-63 (.ies) text, shared by all their stand-ins. It keeps the header lines as read,
 // unfolds the stored planes by their symmetry, integrates the luminous flux over the intensity table
 // and knows the absolute-photometry markers (LDT: negative number of lamps, IES: lumens per lamp -1).
+// An IES distribution is turned into EULUMDAT for the host's ULD stand-in.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -180,7 +181,7 @@ namespace Dial.PhotometrySuite.Core
         /// The integral of the intensity over the solid angle (cd·sr = lm; for LDT lm per 1000 lm lamp flux),
         /// exact for intensities linear between the measured C planes and gamma angles.
         /// </summary>
-        public double Integral()
+        public double Integral(double maxGamma = 180)
         {
             var full = Unfolded();
             int n = full.Count;
@@ -189,7 +190,7 @@ namespace Dial.PhotometrySuite.Core
             {
                 var planeWidth = n == 1 ? 360 : (Mod360(full.Keys[(i + 1) % n] - full.Keys[i]) + Mod360(full.Keys[i] - full.Keys[(i + n - 1) % n])) / 2;
                 var row = full.Values[i];
-                for (var j = 0; j + 1 < Gammas.Length; j++)
+                for (var j = 0; j + 1 < Gammas.Length && Gammas[j + 1] <= maxGamma; j++)
                 {
                     double a = Gammas[j] * Math.PI / 180, b = Gammas[j + 1] * Math.PI / 180, h = b - a;
                     if (h > 0)
@@ -199,6 +200,30 @@ namespace Dial.PhotometrySuite.Core
                 }
             }
             return sum;
+        }
+
+        /// <summary>
+        /// The IES distribution as EULUMDAT: all planes over the circle, in cd/klm of the lamp flux (absolute
+        /// photometry: of the luminaire flux), the luminous opening (feet or metres) as surface and case in mm.
+        /// </summary>
+        public LightDistribution ToLdt()
+        {
+            Func<string, string> keyword = name => Header.Where(line => line.StartsWith("[" + name + "]", StringComparison.OrdinalIgnoreCase)).Select(line => line.Substring(name.Length + 2).Trim()).FirstOrDefault() ?? string.Empty;
+            Func<double[], string> step = angles => Format(angles.Length > 1 && angles.Zip(angles.Skip(1), (a, b) => b - a).Distinct().Count() == 1 ? angles[1] - angles[0] : 0);
+            var v = IesValues.Select(Number).ToArray();
+            double unit = v[6] == 1 ? 304.8 : 1000, width = Math.Abs(v[7]) * unit, length = Math.Abs(v[8]) * unit;
+            var round = v[7] < 0 || v[8] < 0;
+            var size = new[] { Format(round ? Math.Max(width, length) : length), Format(round ? 0 : width), Format(Math.Abs(v[9]) * unit) };
+            var flux = IsAbsolute ? LuminaireFlux : v[0] * v[1];
+            var full = Unfolded();
+            var ldt = new LightDistribution { Symmetry = Symmetry == 1 ? 1 : 0, Gammas = Gammas, CAngles = full.Keys.ToArray() };
+            ldt.RowAngles = ldt.CAngles;
+            ldt.Rows = full.Values.Select(row => row.Select(cd => cd * v[2] * 1000 / flux).ToArray()).ToArray();
+            ldt.Header = new List<string> { keyword("MANUFAC"), Symmetry == 1 ? "1" : "3", ldt.Symmetry.ToString(CultureInfo.InvariantCulture), ldt.CAngles.Length.ToString(CultureInfo.InvariantCulture), step(ldt.CAngles), Gammas.Length.ToString(CultureInfo.InvariantCulture), step(Gammas), keyword("TEST"), keyword("LUMINAIRE"), keyword("LUMCAT"), string.Empty, keyword("ISSUEDATE") };
+            ldt.Header.AddRange(size.Concat(size.Take(2)).Concat(Enumerable.Repeat(size[2], 4)));
+            ldt.Header.AddRange(new[] { Format(Integral(90) / Integral() * 100), Format(IsAbsolute ? 100 : Lor * 100), "1", "0", "1", Format(IsAbsolute ? -v[0] : v[0]), keyword("LAMP"), Format(flux), string.Empty, string.Empty, Format(v[12]) });
+            ldt.Header.AddRange(Enumerable.Repeat("0", 10));
+            return ldt;
         }
 
         public void Scale(double factor)
