@@ -503,12 +503,12 @@ namespace PdfStandardDocument
         
         /// <summary>
         /// Reads the static _articles list that CreatePdf fills, so the result depends on the
-        /// articles of the last CreatePdf call.
+        /// articles of the last CreatePdf call (none before the first).
         /// </summary>
         private static bool IsUnicode(int lcid)
         {
             int lcid1 = lcid;
-            foreach (var article in _articles)
+            foreach (var article in _articles ?? new List<Article>())
             {
                 if (LangDepInfosContainsUnicode(article.LangDepInfos, lcid1) ||
                     article.GetLamps().Any(lamp => LangDepInfosContainsUnicode(lamp.LangDepInfos, lcid1)) ||

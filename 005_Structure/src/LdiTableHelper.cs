@@ -265,11 +265,12 @@ namespace Structure
                 {
                     var parameterCollection = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
                     // Each placeholder appears once in the statement, so the same value is
-                    // registered under two names, one for each occurrence.
+                    // registered under two names, one for each occurrence. The values are bound
+                    // by position, so they are added in the order of the placeholders.
                     parameterCollection.Add(new OleDatabaseCommandParameter("MissingLanguageID1:", OleDbType.Integer, languageId));
-                    parameterCollection.Add(new OleDatabaseCommandParameter("MissingLanguageID2:", OleDbType.Integer, languageId));
                     parameterCollection.Add(new OleDatabaseCommandParameter("TemplateLangID1:", OleDbType.Integer, templateLangId));
                     parameterCollection.Add(new OleDatabaseCommandParameter("TemplateLangID2:", OleDbType.Integer, templateLangId));
+                    parameterCollection.Add(new OleDatabaseCommandParameter("MissingLanguageID2:", OleDbType.Integer, languageId));
 
                     // Only IDs that have no row at all for the target language are copied, so
                     // running it twice inserts nothing the second time. CopiedFrom records the

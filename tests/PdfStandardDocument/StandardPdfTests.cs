@@ -108,7 +108,13 @@ namespace Tests.PdfStandardDocument
         [Fact]
         public void CreateLampPdfListsTheLampData()
         {
-            var text = Pdf((pdf, dba, file) => pdf.CreateLampPdf(Lamps(dba), 2057, dba, file, Fallback));
+            // As the first data sheet of a new process: no font set, no article data sheet made before.
+            typeof(StandardPdf).GetField("_articles", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            var text = Pdf((pdf, dba, file) =>
+            {
+                pdf.Font = string.Empty;
+                pdf.CreateLampPdf(Lamps(dba), 2057, dba, file, Fallback);
+            });
 
             Assert.Contains("LED 20W", text);
             Assert.Contains("LED 35W", text);

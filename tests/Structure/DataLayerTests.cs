@@ -314,5 +314,18 @@ namespace Tests.StructureData
                 Assert.Null(dba.GetDatabaseLabel(true));
             }
         }
+
+        [Fact]
+        public void FillingAMissingLanguageCopiesEachTemplateTextOnce()
+        {
+            var dba = new DBA(Tests.SearchTableWorks.SearchTableDatabase.Create());
+            using (new DbaConnectionScope(dba))
+            {
+                int texts = Convert.ToInt32(dba.ExecuteDBQuery("SELECT COUNT(*) FROM LanguageDependentInfo WHERE LanguageID = 0").Rows[0][0]);
+                Assert.True(texts > 0);
+                Assert.Equal(texts, LdiTableHelper.FillLanguageDependentInfos(new List<int> { 1036 }, dba));
+                Assert.Equal(0, LdiTableHelper.FillLanguageDependentInfos(new List<int> { 1036 }, dba));
+            }
+        }
     }
 }
