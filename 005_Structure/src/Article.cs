@@ -51,10 +51,9 @@ namespace Structure
 			}
 			
 			set{
-				// Commas become dots in every item except the first, because the seed of Aggregate
-				// is not passed through the lambda, e.g. {"1,5","2,5"} gives "1,5;2.5". An empty
-				// list throws from Aggregate.
-				var explodedList = value.Aggregate((l, t) => l + ";" + t.Replace(',','.'));
+				// Commas become dots in every item, e.g. {"1,5","2,5"} gives "1.5;2.5". An empty
+				// list is stored as an empty string.
+				var explodedList = string.Join(";", value.Select(t => t.Replace(',','.')));
 				SetDialDefinedInfoValue(InfoTypes.PowerSupplyValuesList, explodedList.ToString());
 			}
 			
@@ -77,9 +76,8 @@ namespace Structure
 			}
 			set
 			{
-				// Aggregate throws on an empty list, so clearing needs a list with at least one
-				// item.
-				var explodedList = value.Aggregate((l, t) => l + ";" + t);
+				// An empty list is stored as an empty string, which clears the values.
+				var explodedList = string.Join(";", value);
 				SetDialDefinedInfoValue(InfoTypes.PowerSupplyCurrentList, explodedList.ToString());
 			}
 		}
@@ -131,9 +129,9 @@ namespace Structure
                     }
                 }
 
-                // Appended even when value is null, which leaves a null entry that the getter
-                // would then dereference.
-                m_Files.Add(value);
+                // Appended only when value is not null, so assigning null just removes the file.
+                if (value != null)
+                    m_Files.Add(value);
             }
         }
 
@@ -362,18 +360,18 @@ namespace Structure
         }
 
         /// <summary>
-        /// Prefers the first equipment with SortNo 0. First() throws when the article has no lamp
-        /// data, and a null Equip throws in the Where.
+        /// Prefers the first equipment with SortNo 0. Returns null when the article has no lamp
+        /// data.
         /// </summary>
         public Equipment GetDefaultEquipment()
         {
             List<LampData> lampDatas = GetLampData();
-            var normalModes = lampDatas.Where(x => x.Equip.SortNo == 0);
+            var normalModes = lampDatas.Where(x => x.Equip != null && x.Equip.SortNo == 0);
             if (normalModes.Any())
             {
                 return normalModes.First().Equip;
             }
-            return lampDatas.First().Equip;
+            return lampDatas.FirstOrDefault()?.Equip;
         }
 
         /// <summary>
