@@ -61,8 +61,13 @@ namespace Structure
 
         private void CreateCountries(DBA productDatabaseAccess, DBA templateDatabaseAccess)
         {
+            var existingCodes = productDatabaseAccess.GetAllCountries(false).Select(c => c.CountryCode).ToList();
             foreach (Country country in templateDatabaseAccess.GetAllCountries(false))
             {
+                if (existingCodes.Contains(country.CountryCode))
+                {
+                    continue;
+                }
                 // Resetting ID to -1 makes SaveCountry store the country as a new row.
                 country.ID = -1;
                 productDatabaseAccess.SaveCountry(country, false);
