@@ -59,7 +59,7 @@ namespace Structure.FixTools
             {
                 // Runs even when InitializeFixer got an empty path, in which case _dba is still
                 // unset.
-                _dba.CloseDBConnection();
+                _dba?.CloseDBConnection();
             }
         }
 
