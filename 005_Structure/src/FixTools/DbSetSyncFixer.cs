@@ -61,7 +61,7 @@ namespace Structure.FixTools
                     {
                         oleType = OleDbType.VarWChar;
                         // For the existence check, strings are quoted inline with doubled
-                        // apostrophes. Other values go in as their ToString() text.
+                        // apostrophes. Other non-null values go in as their ToString() text.
                         columnValWithoutType = "'" + columnValWithoutType.Replace("'", "''") + "'";
                     }
                     else if (columnValWithType is int)
@@ -71,7 +71,7 @@ namespace Structure.FixTools
                     parameters.Add(new OleDatabaseCommandParameter(parametersJoined[i], oleType, columnValWithType));
                     if (checkColumns.Contains(insertColumns[i]))
                     {
-                        querySetStatement += insertColumns[i] + "=" + columnValWithoutType + " AND ";
+                        querySetStatement += insertColumns[i] + (columnValWithType is DBNull ? " IS NULL" : "=" + columnValWithoutType) + " AND ";
                     }
                 }
                 // The chain of " AND " conditions is closed with " 1". With no check columns, the
