@@ -20,19 +20,20 @@ namespace Structure.FixTools
             using (var dbaScope = new DbaConnectionScope(new DBA(pathToDatabaseToUpdate)))
             {
                 List<LanguageDependentInformation> lampTypeList = dbaScope.Dba.GetLampTypeList(0, false);
+                var handledContents = new HashSet<string>();
                 foreach (LanguageDependentInformation information in lampTypeList)
                 {
                     // The list is loaded only once, so merged entries still show up. Each group is
-                    // processed once for every member, and later passes act on IDs that were
-                    // already deleted.
-                    if (lampTypeList.Count(l => l.Content.ToLower().Equals(information.Content.ToLower())) > 1)
+                    // processed only for its first member.
+                    if (handledContents.Add(information.Content.ToLower()) && lampTypeList.Count(l => l.Content.ToLower().Equals(information.Content.ToLower())) > 1)
                     {
                         var items = lampTypeList.Where(l => l.Content.ToLower().Equals(information.Content.ToLower()));
-                        // Only the lowest and highest IDs are merged. In a group of three, the
-                        // middle ID is left as it is.
+                        // Every other ID of the group is merged into the lowest ID.
                         var minId = items.Select(d => d.ID).Min();
-                        var maxId = items.Select(d => d.ID).Max();
-                        CleanDuplicates(minId, maxId, dbaScope.Dba);
+                        foreach (var duplicateId in items.Select(d => d.ID).Where(id => id != minId).Distinct().ToList())
+                        {
+                            CleanDuplicates(minId, duplicateId, dbaScope.Dba);
+                        }
                     }
                 }
             }
