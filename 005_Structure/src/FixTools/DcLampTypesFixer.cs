@@ -26,9 +26,8 @@ namespace Structure.FixTools
                     var tplLanguages = tpl.Dba.GetLampTypeList(0, false);
                     var prodLanguages = prod.Dba.GetLampTypeList(0, false);
 
-                    // If the product already has at least as many lamp types as the template, the
-                    // whole sync is skipped, even if individual entries differ.
-                    if (prodLanguages.Count >= tplLanguages.Count)
+                    // If the product already has every template lamp type, the whole sync is skipped.
+                    if (tplLanguages.All(t => prodLanguages.Any(x => x.Content.ToLower().Equals(t.Content.ToLower()))))
                     {
                         return;
                     }
