@@ -30,9 +30,6 @@ namespace Structure.FixTools
                     productDatabaseAccess.ExecuteDBNonQuery(deleteQuery, null, true);
                 }
             }
-            catch (Exception)
-            {
-            }
             finally
             {
                 productDatabaseAccess.CloseDBConnection();
