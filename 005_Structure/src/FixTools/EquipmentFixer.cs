@@ -81,7 +81,7 @@ namespace Structure.FixTools
 
         public bool UpdateRequired()
         {
-            return Helper.IsSecondVersionBigger(Helper.LastOpenendWithDmsVersion, "3.3.9.9")
+            return !Helper.IsSecondVersionBigger(Helper.LastOpenendWithDmsVersion, "3.3.9.9")
                 && Helper.IsSecondVersionBigger(Helper.LastOpenendWithDmsVersion, "3.4.0.6");
         }
 
