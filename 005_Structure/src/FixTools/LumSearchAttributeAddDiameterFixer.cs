@@ -79,8 +79,8 @@ namespace Structure.FixTools
             };
             var sqlStringAttribute = "INSERT INTO LS_Attribute (AttributeID, AttributeGroupID, " +
                                      "ReplicationID, InternalName, ParentID, AttributeType) " +
-                                     "VALUES ([attributeGroupID:],[replicationID:], [internalName:], " +
-                                     "[parentID:], [attributeType:], [attributeID:])";
+                                     "VALUES ([attributeID:], [attributeGroupID:],[replicationID:], [internalName:], " +
+                                     "[parentID:], [attributeType:])";
 
             // Every text row uses AttributeID 1300, the same id given to the attribute row.
             var english = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
