@@ -1531,7 +1531,7 @@ namespace Structure
                     if (bom[0] == 0x00 && bom[1] == 0x00 && bom[2] == 0x00 && bom[3] == 0x00) { enc = Encoding.UTF7; } //UTF-7 null bytes (?)
                     else if (bom[0] == 0xef && bom[1] == 0xbb && bom[2] == 0xbf) { enc = Encoding.UTF8; } //UTF-8
                     else if (bom[0] == 0x2d && bom[1] == 0x20 && bom[2] == 0xc3 && bom[3] == 0xb6) { enc = Encoding.UTF8; } // UTF-8
-                    else if (bom[0] == 0x22 && bom[1] == 0x49 && bom[2] == 0x44 && bom[3] == 0x22) { enc = Encoding.UTF7; } // UTF-7
+                    else if (bom[0] == 0x22 && bom[1] == 0x49 && bom[2] == 0x44 && bom[3] == 0x22) { enc = Encoding.UTF8; } // UTF-8
                     else if (bom[0] == 0x22 && bom[1] == 0xef && bom[2] == 0xbb && bom[3] == 0xbf) { enc = Encoding.UTF8; } // UTF-8
                     else if (bom[0] == 0x49 && bom[1] == 0x44 && bom[2] == 0x09 && bom[3] == 0x4c) { enc = Encoding.UTF7; }
                     else if (bom[0] == 0xfe && bom[1] == 0xff && bom[2] == 0x00 && bom[3] == 0x22) { enc = Encoding.BigEndianUnicode; }
@@ -2190,7 +2190,7 @@ namespace Structure
                             return LuminaireType.Complex;
                         }
 
-                        if (Math.Abs(dataItem.Geo.ModY.Displacement) >= 0.01 && luminaire.MountingNode.DialuxMountingType != (int)DialuxMountingType.Suspended)
+                        if (Math.Abs(dataItem.Geo.ModY.Displacement) >= 0.01 && (luminaire.MountingNode == null || luminaire.MountingNode.DialuxMountingType != (int)DialuxMountingType.Suspended))
                         {
                             return LuminaireType.Complex;
                         }
