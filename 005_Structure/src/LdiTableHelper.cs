@@ -199,9 +199,9 @@ namespace Structure
                     // narrowed to 16 bits on the way.
                     var langInt = (char)languageId;
                     OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parColl = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
-                    // Registered as "LangId" while the statement's placeholder is written
+                    // Registered as "LangID:" to match the statement's placeholder
                     // "[LangID:]".
-                    parColl.Add(new OleDatabaseCommandParameter("LangId", OleDbType.Integer, langInt));
+                    parColl.Add(new OleDatabaseCommandParameter("LangID:", OleDbType.Integer, langInt));
 
                     // Sums the affected-row counts over all languages, giving the total number of
                     // deleted rows.
