@@ -31,9 +31,8 @@ namespace Structure.LumSearchDataAccess.DataStructure
             {
                 var oldValue = Value;
                 _value = value;
-                // Only when both Min and Max differ is the change reported and _data updated. If
-                // only one bound changes, _value still updates but _data keeps the old range.
-                if (oldValue.Min != value.Min && oldValue.Max != value.Max)
+                // When either Min or Max differs, the change is reported and _data updated.
+                if (oldValue.Min != value.Min || oldValue.Max != value.Max)
                 {
                     OnDataChanged(nameof(RangeValue));
                     _data = Value;
