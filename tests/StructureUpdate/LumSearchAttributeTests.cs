@@ -72,6 +72,9 @@ namespace Tests.StructureUpdate
             var source = Path.Combine(Path.GetTempPath(), "lumsearch-" + Guid.NewGuid().ToString("N") + ".xml");
             System.IO.File.WriteAllText(source, Groups);
             new LumSearchXmlImporter { SourceFile = source, TargetFile = path }.ImportXml();
+            // Imported again with another id for a group, the group keeps the id it has in the
+            // database, and its attributes and texts stay with it.
+            new LumSearchXmlImporter { TargetFile = path }.ImportXml(Groups.Replace("Id=\"10\"", "Id=\"11\"").Replace("<AttributeGroupId>10<", "<AttributeGroupId>11<"));
 
             var dba = new DBA(path);
             dba.OpenDBConnection();

@@ -223,9 +223,9 @@ namespace Structure.LumSearchDataAccess
                 }
                 _dba.ExecuteDBNonQuery(sql, parms, true);
 
-                // The translations and attributes below are keyed by group.Id, not by the id read
-                // from the database.
-                groupId = group.Id;
+                // The translations and attributes below are keyed by the id read from the
+                // database, or by group.Id for a newly inserted group.
+                if (!dataExists) groupId = group.Id;
 
                 SaveAttributeGroupTranslations(group, groupId);
                 this.SaveAttributes(group, groupId);
