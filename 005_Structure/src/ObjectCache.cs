@@ -220,7 +220,10 @@ namespace Structure
 				m_DeletionOrder.Remove(key);
 			}
 
-			m_DeletionOrder.Add(key);
+			if(m_Contents.ContainsKey(key) == true)
+			{
+				m_DeletionOrder.Add(key);
+			}
 
 			m_Contents[key].AccessCount ++;
 
