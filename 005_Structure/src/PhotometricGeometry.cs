@@ -163,12 +163,18 @@ namespace Structure
                 var added = false;
                 for (var I = 0; I < Files.Count; I++)
                 {
-                    // An existing LDT slot is overwritten as given, without retagging, and null is
-                    // stored as null.
+                    // An existing LDT slot is overwritten with the value tagged as LDT, and null
+                    // removes the slot.
                     if (Files[I].NodeSubType == (int)StructureEnums.FileSubTypes.LDT)
                     {
                         added = true;
-                        Files[I] = value;
+                        if (value == null)
+                            Files.RemoveAt(I);
+                        else
+                        {
+                            value.NodeSubType = (int)StructureEnums.FileSubTypes.LDT;
+                            Files[I] = value;
+                        }
                         break;
                     }
                 }
