@@ -269,6 +269,7 @@ namespace Structure
             {
                 exceptionOccured = true;
                 dba.RollBackTransaction();
+                throw;
             }
             finally
             {
