@@ -33,8 +33,8 @@ namespace Structure {
         part.PartLength = length;
         part.ValueLength = BitConverter.ToInt32(message, currentIndex + 12 + partNameLength + 4);
         
-        part.SubParts = GetSubParts(message, part);
         part.StartIndexSubParts = part.ValueStartIndex + part.ValueLength + 4;
+        part.SubParts = GetSubParts(message, part);
         parts.Add(part);
 
         currentIndex += length;
@@ -61,7 +61,7 @@ namespace Structure {
         subPart.Number = BitConverter.ToInt32(message, subPart.StartIndex + 12 + partNameLength);
         subPart.ValueStartIndex = subPart.StartIndex + 12 + partNameLength + 4 + 4;
         subPart.ValueLength = BitConverter.ToInt32(message, subPart.StartIndex + 12 + partNameLength + 4);
-        subPart.StartIndexSubParts = part.ValueStartIndex + part.ValueLength + 4;
+        subPart.StartIndexSubParts = subPart.ValueStartIndex + subPart.ValueLength + 4;
         subPart.SubParts = GetSubParts(message, subPart);       
         
         valueStartIndex += subPart.PartLength;
@@ -251,6 +251,7 @@ namespace Structure {
         foreach (LampMF lampMF in lamp.LampMFs) {
           parts.AddRange(CreatePart("LampMF", i, new double[] { lampMF.BurningTime, lampMF.LumenMaintenanceFactor, lampMF.SurvivalFactor }));
           i++;
+          partCount++;
         }
       }
 
