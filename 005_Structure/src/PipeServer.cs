@@ -77,6 +77,12 @@ namespace Structure {
       };
       pipeClient.Connect();
       pipeClient.Disconnect();
+      lock (_clients) {
+        foreach (Client client in _clients) {
+          client.stream.Close();
+          client.handle.Close();
+        }
+      }
       this._clients = new List<Client>();
       this.Running = false;
     }
@@ -103,6 +109,7 @@ namespace Structure {
 
         Client client = new Client {
           handle = clientHandler,
+          stream = new FileStream(clientHandler, FileAccess.ReadWrite, BufferSize, true),
           Guid = System.Guid.NewGuid().ToString()
         };
 
@@ -121,7 +128,6 @@ namespace Structure {
 
     private void Read(object clientObj) {
       Client client = (Client)clientObj;
-      client.stream = new FileStream(client.handle, FileAccess.ReadWrite, BufferSize, true);
       while (true) {
         byte[] message;
         try {
