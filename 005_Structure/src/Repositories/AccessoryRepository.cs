@@ -461,11 +461,11 @@ namespace Structure.Repositories
         {
             // Template usage is found by a text match on Information.Content of nodes with type
             // 21, subtype 48 and information type 41, not by a key column.
-            string statement = @"SELECT Count(Node.ID) AS AnzahlvonID FROM Node INNER JOIN (Information INNER JOIN InformationLink ON Information.ID = InformationLink.ChildID) ON Node.ID = InformationLink.ParentID GROUP BY Node.NodeTypeID, Node.NodeSubTypeID, Information.DialDefined, Information.InformationTypeID, Information.Content HAVING (((Node.NodeTypeID)=21) AND ((Node.NodeSubTypeID)=48) AND ((Information.DialDefined)=1) AND ((Information.InformationTypeID)=41) AND ((Information.[Content]) LIKE ""%[ContentToFind:]%"");";
+            string statement = @"SELECT Count(Node.ID) AS AnzahlvonID FROM Node INNER JOIN (Information INNER JOIN InformationLink ON Information.ID = InformationLink.ChildID) ON Node.ID = InformationLink.ParentID WHERE (((Node.NodeTypeID)=21) AND ((Node.NodeSubTypeID)=48) AND ((Information.DialDefined)=1) AND ((Information.InformationTypeID)=41) AND ((Information.[Content]) LIKE ""%[ContentToFind:]%""));";
             // The placeholder is replaced as raw text, not bound as a parameter. For combiId 12
             // the pattern becomes LIKE "%12#%".
             statement = statement.Replace("[ContentToFind:]", string.Format("{0}#", combiId));
-            // Zero is returned when no group matches.
+            // Zero is returned when no template matches.
             using (var dtComb = ExecuteDBQuery(statement, transaction: transaction))
             {
                 if (dtComb != null && dtComb.Rows.Count > 0 && dtComb.Rows[0][0] != DBNull.Value)
@@ -1384,7 +1384,7 @@ namespace Structure.Repositories
             var par1 = new OleDatabaseCommandParameterCollection()
             {
                 new OleDatabaseCommandParameter("InfoType", OleDbType.Integer, (int)StructureEnums.InformationType.StockNoteStatus),
-                new OleDatabaseCommandParameter("StatusDeleted", OleDbType.Integer, Convert.ToString((int)StructureEnums.NodeStockNoteStatusType.Deleted))
+                new OleDatabaseCommandParameter("StatusDeleted", OleDbType.VarWChar, Convert.ToString((int)StructureEnums.NodeStockNoteStatusType.Deleted))
             };
 
             var tab2 = ExecuteDBQuery(@"SELECT InformationLink.ParentID AS ID
