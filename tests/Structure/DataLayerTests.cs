@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Structure;
@@ -117,6 +118,21 @@ namespace Tests.StructureData
                 var updated = dba.GetLuminaireUsingFileCache(first, 0);
                 Assert.Equal("Downlight new", updated.GetName(0));
                 Assert.Equal(2000, updated.GetLampData().Single().Lamp.LampData.Flux);
+
+                // Saved where the day comes first, the time stamp keeps its day and month.
+                var culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    var dated = NewLuminaire("DL-300", "Wall light", "Wandleuchte", lamp, ldt);
+                    dated.TimeStamp = new DateTime(2024, 5, 12);
+                    dba.SaveSimpleLuminaire(dated, true);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
+                Assert.Equal(new DateTime(2024, 5, 12), Convert.ToDateTime(dba.ExecuteDBQuery("SELECT [TimeStamp] FROM Article WHERE InternalIdentifier = 'DL-300'").Rows[0][0], CultureInfo.InvariantCulture));
             }
         }
 

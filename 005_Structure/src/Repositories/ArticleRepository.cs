@@ -320,6 +320,8 @@ namespace Structure.Repositories
             if (newNode)
             {
                 this.BeginTransaction();
+                try
+                {
 
                 //Sets a new created update guid if the given update guid information already exists in the database
                 foreach(Information i in luminaire.Infos)
@@ -334,8 +336,8 @@ namespace Structure.Repositories
                     }
                 }
 
-                // From here until EndTransaction, any exception leaves the transaction open;
-                // nothing in this method rolls it back.
+                // From here until EndTransaction, any exception rolls the transaction back and is
+                // rethrown.
                 int newId = structureRepository.CreateNewNode(Structure.FixedTables._NodeType.Article, 0, string.Empty, true);
                 luminaire.ID = newId;
                 if (newId != -1)
@@ -482,6 +484,12 @@ namespace Structure.Repositories
                 {
                     throw new Exception("Article-Node-Creation failed");
                 }
+                }
+                catch
+                {
+                    this.RollBackTransaction();
+                    throw;
+                }
             }
             else // existing node?
             {
@@ -492,6 +500,8 @@ namespace Structure.Repositories
                 }
 
                 this.BeginTransaction();
+                try
+                {
 
                 this.SaveArticleStatus(luminaire.ID, luminaire.Status, true);
                 this.UpdateArticleLastModified(luminaire.ArticleInfoID, true);
@@ -647,6 +657,12 @@ namespace Structure.Repositories
                 // Cleanup runs inside the same transaction, after all links have been rewritten.
                 structureRepository.CleanUpDatabase(true);
                 this.EndTransaction();
+                }
+                catch
+                {
+                    this.RollBackTransaction();
+                    throw;
+                }
             }
             return luminaire.ID;
         }
@@ -661,7 +677,7 @@ namespace Structure.Repositories
             DateTime result;
             // This round trip through the invariant culture normalises the value. The final string
             // uses the current culture.
-            if (DateTime.TryParse(date.ToString(Globalization.CultureInfo.InvariantCulture), out result))
+            if (DateTime.TryParse(date.ToString(Globalization.CultureInfo.InvariantCulture), Globalization.CultureInfo.InvariantCulture, Globalization.DateTimeStyles.None, out result))
             {
                 date = result;
             }
@@ -928,7 +944,7 @@ namespace Structure.Repositories
                 {
                     tblResult.Rows.RemoveAt(i);
                 }
-                else if (tblResult.Rows[i][4] != DBNull.Value && (Convert.ToInt32(tblResult.Rows[i][4]) & statusFlag2) == statusFlag2)
+                else if (statusFlag2 != 0 && tblResult.Rows[i][4] != DBNull.Value && (Convert.ToInt32(tblResult.Rows[i][4]) & statusFlag2) == statusFlag2)
                 {
                     tblResult.Rows.RemoveAt(i);
                 }
