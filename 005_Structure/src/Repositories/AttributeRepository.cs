@@ -470,17 +470,14 @@ namespace Structure.Repositories
         public bool IsAttributeDefined(DynamicAttribute attribute)
         {
             // Name matching ignores case: the column is lower-cased in SQL and the parameter with
-            // ToLower. The row being edited is excluded by ID. Rows that share its SortIndex are
-            // excluded as well, so a duplicate name in the same section with the same SortIndex is
-            // not reported.
-            const string SqlCommand = "SELECT ID, ProductPart, SearchCategory FROM DA_Attributes WHERE LCase(Name) = [Name:] AND SectionId = [Section:] AND ID <> [ID:] AND SortIndex <> [SortIndex:];";
+            // ToLower. The row being edited is excluded by ID.
+            const string SqlCommand = "SELECT ID, ProductPart, SearchCategory FROM DA_Attributes WHERE LCase(Name) = [Name:] AND SectionId = [Section:] AND ID <> [ID:];";
 
             var commandParameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
                                         {
                                             new OleDatabaseCommandParameter("Name", OleDbType.VarWChar, attribute.Name.ToLower()),
                                             new OleDatabaseCommandParameter("Section", OleDbType.Integer, (int)attribute.Section),
-                                            new OleDatabaseCommandParameter("ID", OleDbType.Integer, attribute.ID),
-                                            new OleDatabaseCommandParameter("SortIndex", OleDbType.Integer, attribute.SortIndex)
+                                            new OleDatabaseCommandParameter("ID", OleDbType.Integer, attribute.ID)
                                         };
 
             return _dbi.ExecuteDBQuery(SqlCommand, commandParameters, false).Rows.Count > 0;
@@ -543,15 +540,24 @@ namespace Structure.Repositories
                                       " SearchCategory = [SearchCategory:]" +
                                       "WHERE ID = [ID:];";
 
-            var structRepo = Locator.Resolve<StructureRepository>();
-            structRepo.DeleteAllLangDepInfoLinks(attribute.ID, true);
-            structRepo.SaveLangDepInfoList(attribute, true);
+            try
+            {
+                var structRepo = Locator.Resolve<StructureRepository>();
+                structRepo.DeleteAllLangDepInfoLinks(attribute.ID, true);
+                structRepo.SaveLangDepInfoList(attribute, true);
 
-            var commandParameters = this.GetAttributeCommandParameter(attribute);
+                var commandParameters = this.GetAttributeCommandParameter(attribute);
 
-            _dbi.ExecuteDBNonQuery(SqlCommand, commandParameters, true);
+                _dbi.ExecuteDBNonQuery(SqlCommand, commandParameters, true);
 
-            _dbi.EndTransaction();
+                _dbi.EndTransaction();
+            }
+            catch
+            {
+                _dbi.RollBackTransaction();
+                throw;
+            }
+
             return DbCommandTypeResult.Updated;
         }
 
@@ -562,6 +568,8 @@ namespace Structure.Repositories
             // ID becomes the primary key of the new DA_Attributes row. All of these calls pass
             // true and run inside the transaction opened here.
             _dbi.BeginTransaction();
+            try
+            {
             var structRepo = Locator.Resolve<StructureRepository>();
             structRepo.SaveLangDepInfoList(attribute, true); // save Name
             attribute.ID = structRepo.CreateNewNode(attribute.NodeType, attribute.NodeSubType, string.Empty, true); // set id
@@ -578,9 +586,16 @@ namespace Structure.Repositories
 
             _dbi.ExecuteDBNonQuery(SqlCommand, commandParameters, true);
 
-            // The transaction is only ended on the success path. If any earlier call throws, this
-            // method neither commits nor rolls back.
+            // The transaction is ended on the success path. If any earlier call throws, it is
+            // rolled back.
             _dbi.EndTransaction();
+            }
+            catch
+            {
+                _dbi.RollBackTransaction();
+                throw;
+            }
+
             return DbCommandTypeResult.Inserted;
         }
 
