@@ -253,10 +253,10 @@ namespace Structure.Repositories {
             "Assigned" => new[] {
                 childType.Equals("Range"),
                 childType.Equals("Article")
-            }.Any(),
+            }.Any(b => b),
             "NotAssigned" => new[] {
                 childType.Equals("Assigned")
-            }.Any(),
+            }.Any(b => b),
             "Article" => new[] {
                 childType.Equals("Geometry"),
                 childType.Equals("GeometryCombi"),
@@ -270,7 +270,7 @@ namespace Structure.Repositories {
                 childType.Equals("MountingOptionals"),
                 childType.Equals("Group"),
                 childType.Equals("DesignCriterion"),
-            }.Any(),
+            }.Any(b => b),
             "GeometryCombi" => new[] {
                 childType.Equals("Geometry"),
                 childType.Equals("GeometryCombi"),
@@ -281,10 +281,10 @@ namespace Structure.Repositories {
                 childType.Equals("File"),
                 childType.Equals("Mounting"),
                 childType.Equals("MountingOptionals")
-            }.Any(),
+            }.Any(b => b),
             "GeometryCombiOptionals" => new[] {
                 childType.Equals("GeometryCombi")
-            }.Any(),
+            }.Any(b => b),
             "Geometry" => new[] {
                 childType.Equals("Language"),
                 childType.Equals("Country"),
@@ -293,32 +293,32 @@ namespace Structure.Repositories {
                 childType.Equals("LampOptionals"),
                 childType.Equals("Mounting"),
                 childType.Equals("MountingOptionals")
-            }.Any(),
+            }.Any(b => b),
             "GeometryOptionals" => new[] {
                 childType.Equals("Geometry")
-            }.Any(),
+            }.Any(b => b),
             "File" => false,
             "Language" => new[] {
                 childType.Equals("Country"),
                 childType.Equals("File")
-            }.Any(),
+            }.Any(b => b),
             "Mounting" => new[] {
                 childType.Equals("Language"),
                 childType.Equals("Country"),
                 childType.Equals("File")
-            }.Any(),
+            }.Any(b => b),
             "MountingOptionals" => new[] {
                 childType.Equals("Mounting")
-            }.Any(),
+            }.Any(b => b),
             "Country" => new[] {
                 childType.Equals("Language"),
                 childType.Equals("File")
-            }.Any(),
+            }.Any(b => b),
             "Group" => new[] {
                 childType.Equals("Language"),
                 childType.Equals("Country"),
                 childType.Equals("File"),
-            }.Any(),
+            }.Any(b => b),
             _ => false,
         };
 
