@@ -295,7 +295,11 @@ namespace Tests.StructureData
             using (new DbaConnectionScope(dba))
             {
                 int direct = SaveCategory(dba, 9, NodeSubTypes.DirectionalityClassification, (int)LanguageDependentInformationTypes.DesignCategoryName, "Direct", "Direkt");
-                int ceiling = SaveCategory(dba, (int)CategoryTypes.SearchCriteria, NodeSubTypes.MountingPlace, (int)InformationTypes.DesignCategoryDialuxID, "Ceiling", "Decke");
+                int ceiling = SaveCategory(dba, (int)CategoryTypes.SearchCriteria, NodeSubTypes.MountingPlace, (int)LanguageDependentInformationTypes.DesignCategoryName, "Ceiling", "Decke");
+                // The search criterion's value is its DIALux id, an information of the node.
+                var dialuxId = new Information("Ceiling") { ID = dba.GetNextFreeID("Information"), InformationTypeID = (int)InformationTypes.DesignCategoryDialuxID };
+                Assert.True(dba.SaveInformation(dialuxId, true));
+                dba.CreateLink(ceiling, TableNames.Node, dialuxId.ID, TableNames.Information);
 
                 var luminaire = NewLuminaire("DL-1", "Downlight", "Einbauleuchte", SaveLamp(dba, "LED", 1000, 10), ExampleFile("Sample.ldt"));
                 luminaire.DesignCategories.Add(new DesignCategory { ID = direct, LinkOnly = true });

@@ -298,7 +298,7 @@ namespace Structure.Repositories
             {
                 if (designCategory.NodeSubType == (int) criterion)
                 {
-                    foreach (var info in designCategory.LangDepInfos)
+                    foreach (var info in designCategory.Infos)
                     {
                         // The value comparison ignores case and culture. The first matching info
                         // wins, so a duplicate value under the same criterion is never reached.
