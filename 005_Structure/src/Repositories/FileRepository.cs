@@ -270,7 +270,7 @@ namespace Structure.Repositories
                 // count as present in the first pass, so they are not deleted either.
                 if (file.FileName != null)
                 {
-                    int id = SaveFile(file, true);
+                    int id = SaveFile(file, transaction);
                     sr.CreateLinkIfNotExists(baseObjectID, TableNames.NODE, id, TableNames.NODE);
                 }
             }
@@ -792,6 +792,7 @@ namespace Structure.Repositories
                 newFile.NodeType = (int)NodeTypes.File;
                 newFile.NodeSubType = nodeSubType;
                 newFile.Infos = sr.GetInformationList(newFile.ID, transaction);
+                newFile.LangDepInfos = sr.GetLanguageDependentInformationList(newFile.ID, 0, transaction);
                 NumberedObject numberedFile = new NumberedObject();
                 numberedFile.SortNo = sortNo;
                 numberedFile.Content = newFile;
@@ -957,7 +958,7 @@ namespace Structure.Repositories
             OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters =
                 new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
             OleDatabaseCommandParameter parameter1 = new OleDatabaseCommandParameter(
-                "FileNameID:", OleDbType.Integer, fileNameID);
+                "FileNameID", OleDbType.Integer, fileNameID);
             parameters.Add(parameter1);
             DataTable myTable =
                 ExecuteDBQuery(
@@ -1370,10 +1371,9 @@ namespace Structure.Repositories
                 return null;
             }
             Image img;
-            using (MemoryStream stream = new MemoryStream(content))
-            {
-                img = Image.FromStream(stream);
-            }
+            // The stream must stay open for the lifetime of the image.
+            MemoryStream stream = new MemoryStream(content);
+            img = Image.FromStream(stream);
             return img;
         }
 
