@@ -717,7 +717,7 @@ namespace Structure.Repositories
                     ExecuteDBNonQuery(
                         "INSERT INTO Geometry (ID, GeometryTypeID, Shape2DID, Shape3DID, SizeX, SizeY, SizeZ, Color, IncludedInMeasurement, Rotatable) VALUES " +
                         "([ID:], [GeometryTypeID:], [Shape2DID:], [Shape3DID:], [SizeX:], [SizeY:], [SizeZ:], [Color:], [IncludedInMeasurement:], [Rotatable:])",
-                        param, true) != 1)
+                        param, transaction) != 1)
                 {
                     throw new Exception();
                 }
