@@ -368,8 +368,8 @@ namespace Structure.Repositories
 
         /// <summary>
         /// Like GetGroupAssignmentList but adds SortNo from a linked reference-list sort number.
-        /// The left joins with the "Is Null" tests keep groups that have no such information, which
-        /// then have a null SortNo.
+        /// The left join on a filtered sort number subquery keeps groups that have no such
+        /// information, which then have a null SortNo.
         /// </summary>
         public DataTable GetGroupTable(int groupID, int langID, bool transaction)
         {
@@ -386,19 +386,18 @@ namespace Structure.Repositories
             OleDatabaseCommandParameter pLDIType = new OleDatabaseCommandParameter("LDIType", OleDbType.Integer,
                 (int)StructureEnums.LanguageDependentInformationTypes.Group);
 
+            pc.Add(pInfoType);
             pc.Add(pGroupType);
             pc.Add(pGroupSubType);
             pc.Add(pLangID);
-            pc.Add(pInfoType);
             pc.Add(pLDIType);
 
-            return ExecuteDBQuery("SELECT Node.ID AS NodeID, LanguageDependentInfo.ID AS LangDepInfoID, Left(LanguageDependentInfo.Content,65000) AS Content, Count(NodeLink.ParentID)-1 AS Used, Information.NumericContent AS SortNo " +
-"FROM (((LanguageDependentInfoLink INNER JOIN Node ON LanguageDependentInfoLink.ParentID = Node.ID) INNER JOIN LanguageDependentInfo ON LanguageDependentInfoLink.ChildID = LanguageDependentInfo.ID) INNER JOIN NodeLink ON Node.ID = NodeLink.ChildID) LEFT JOIN (InformationLink LEFT JOIN Information ON Information.ID = InformationLink.ChildID) ON Node.ID = InformationLink.ParentID " +
-"GROUP BY Node.ID, LanguageDependentInfo.ID, Left(LanguageDependentInfo.Content,65000), Information.NumericContent, Node.NodeTypeID, Node.NodeSubTypeID, LanguageDependentInfo.DialDefined, LanguageDependentInfo.LanguageID, Information.DialDefined, Information.InformationTypeID, LanguageDependentInfo.LanguageDependentInfoTypeID " +
+            return ExecuteDBQuery("SELECT Node.ID AS NodeID, LanguageDependentInfo.ID AS LangDepInfoID, Left(LanguageDependentInfo.Content,65000) AS Content, Count(NodeLink.ParentID)-1 AS Used, SortInfo.NumericContent AS SortNo " +
+"FROM (((LanguageDependentInfoLink INNER JOIN Node ON LanguageDependentInfoLink.ParentID = Node.ID) INNER JOIN LanguageDependentInfo ON LanguageDependentInfoLink.ChildID = LanguageDependentInfo.ID) INNER JOIN NodeLink ON Node.ID = NodeLink.ChildID) LEFT JOIN (SELECT InformationLink.ParentID, Information.NumericContent FROM InformationLink INNER JOIN Information ON Information.ID = InformationLink.ChildID WHERE Information.InformationTypeID=[" + pInfoType.ParamName +
+"] AND Information.DialDefined=" + (int)StructureEnums.DialDefinedValues.PreCertified + ") AS SortInfo ON Node.ID = SortInfo.ParentID " +
+"GROUP BY Node.ID, LanguageDependentInfo.ID, Left(LanguageDependentInfo.Content,65000), SortInfo.NumericContent, Node.NodeTypeID, Node.NodeSubTypeID, LanguageDependentInfo.DialDefined, LanguageDependentInfo.LanguageID, LanguageDependentInfo.LanguageDependentInfoTypeID " +
 "HAVING (((Node.NodeTypeID)=["+pGroupType.ParamName+"]) AND ((Node.NodeSubTypeID)=["+pGroupSubType.ParamName+"]) AND ((LanguageDependentInfo.DialDefined)=" +
-(int)StructureEnums.DialDefinedValues.PreCertified + ") AND ((LanguageDependentInfo.LanguageID)=[" + pLangID.ParamName + "]) AND ((Information.DialDefined)=" +
-(int)StructureEnums.DialDefinedValues.PreCertified + " Or (Information.DialDefined) Is Null) AND ((Information.InformationTypeID)=[" + pInfoType.ParamName +
-"] OR (Information.InformationTypeID) Is Null) AND " +
+(int)StructureEnums.DialDefinedValues.PreCertified + ") AND ((LanguageDependentInfo.LanguageID)=[" + pLangID.ParamName + "]) AND " +
 "((LanguageDependentInfo.LanguageDependentInfoTypeID)=[" + pLDIType.ParamName + "]));", pc, transaction);
         }
 
