@@ -404,6 +404,7 @@ namespace Structure.Repositories
             FileRepository fileRepository = Locator.Resolve<FileRepository>();
 
             HierarchyItemNode hierarchyItemInfoNode = new HierarchyItemNode();
+            hierarchyItemInfoNode.ID = hierarchyItemNodeID;
 
             hierarchyItemInfoNode.Infos = structureRepository.GetInformationList(hierarchyItemNodeID, transaction);
             hierarchyItemInfoNode.LangDepInfos = structureRepository.GetLanguageDependentInformationList(hierarchyItemNodeID, 0, transaction);
