@@ -415,7 +415,7 @@ namespace Structure.Repositories
 
             OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> paramList2 = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
             OleDatabaseCommandParameter paramInfoType = new OleDatabaseCommandParameter("InfoType", System.Data.OleDb.OleDbType.Integer, 8);
-            OleDatabaseCommandParameter paramStatusDeleted = new OleDatabaseCommandParameter("StatusDeleted", System.Data.OleDb.OleDbType.Integer, Convert.ToString(0));
+            OleDatabaseCommandParameter paramStatusDeleted = new OleDatabaseCommandParameter("StatusDeleted", System.Data.OleDb.OleDbType.VarWChar, Convert.ToString(0));
             paramList2.Add(paramInfoType);
             paramList2.Add(paramStatusDeleted);
 
