@@ -559,12 +559,16 @@ namespace Structure.Repositories {
         {
             var parameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
                 {
-                    new OleDatabaseCommandParameter("ChildID", OleDbType.Integer, childId),
-                    new OleDatabaseCommandParameter("ParentID", OleDbType.VarChar,
-                                                    parentIds.Select(x => x.ToString()).Aggregate((cur, next) => cur + "," + next))
+                    new OleDatabaseCommandParameter("ChildID", OleDbType.Integer, childId)
                 };
+            // One placeholder a parent: a list of ids bound as one text parameter matches no parent.
+            for (int i = 0; i < parentIds.Count; i++)
+            {
+                parameters.Add(new OleDatabaseCommandParameter("ParentID" + i, OleDbType.Integer, parentIds[i]));
+            }
+            string parentIdList = parentIds.Select((x, i) => "[ParentID" + i + ":]").Aggregate((cur, next) => cur + "," + next);
 
-            ExecuteDBNonQuery("DELETE FROM NodeLink WHERE ChildID=[ChildID:] AND ParentID NOT IN ([ParentID:])",
+            ExecuteDBNonQuery("DELETE FROM NodeLink WHERE ChildID=[ChildID:] AND ParentID NOT IN (" + parentIdList + ")",
                               parameters, transaction);
         }
 
@@ -928,12 +932,11 @@ namespace Structure.Repositories {
                 else
                 {
                     LanguageDependentInformation tempInfo = null;
-                    // This lookup matches on ID and DialDefined only, without TypeName. With two
-                    // type names for one ID, a later row can land on the first object that has the
-                    // same ID.
+                    // This lookup matches on ID, DialDefined and TypeName, the same fields as the
+                    // key, so each type name keeps its own object.
                     foreach (NumberedObject infoItem in langDepInfos)
                     {
-                        if (((LanguageDependentInformation)infoItem.Content).ID == id && ((LanguageDependentInformation)infoItem.Content).DialDefined == dialDefined)
+                        if (((LanguageDependentInformation)infoItem.Content).ID == id && ((LanguageDependentInformation)infoItem.Content).DialDefined == dialDefined && ((LanguageDependentInformation)infoItem.Content).TypeName == linkType)
                         {
                             tempInfo = (LanguageDependentInformation)infoItem.Content;
                             break;
