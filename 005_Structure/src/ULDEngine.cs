@@ -1200,10 +1200,17 @@ namespace Structure
 			}
 			// Mixing the selected equipment's hash into the article ID gives each chosen equipment
 			// a distinct product identity, so sending the same article with another equipment does
-			// not collide with the earlier one. XOR is applied to the caller's article, so the ID
-			// stays changed after the call.
+			// not collide with the earlier one. The caller's article ID is restored after the call.
+			var originalId = luminaire.ID;
 			luminaire.ID ^= selectedEquipment.GetHashCode();
-			CreateULDAndSendToProject(luminaire);
+			try
+			{
+				CreateULDAndSendToProject(luminaire);
+			}
+			finally
+			{
+				luminaire.ID = originalId;
+			}
 		}
 
 		/// <summary>
