@@ -5,6 +5,7 @@ using System.Data;
 using System.Collections;
 using System.Data.OleDb;
 using System.Text;
+using System.Globalization;
 
 
 namespace SearchTableWorks
@@ -28,6 +29,8 @@ namespace SearchTableWorks
         public SearchDataTable(int languageId, DataTable table)
             :this(languageId)
             {
+            foreach (DataColumn column in table.Columns)
+                Columns.Add(column.ColumnName, column.DataType);
             foreach (DataRow row in table.Rows)
                 Add(row);
             }
@@ -43,7 +46,7 @@ namespace SearchTableWorks
                 {
                 if (cells != null)
                     {
-                    m_Hashes.Add(cells, cells);
+                    m_Hashes.Add(RowKey(cells), cells);
                     Rows.Add(cells);
                     return true;
                     }
@@ -106,10 +109,18 @@ namespace SearchTableWorks
 		
 		public bool Remove(DataRow row)
 			{
-            if (m_Hashes.ContainsKey(row.ItemArray))
+            string key = RowKey(row.ItemArray);
+            if (m_Hashes.ContainsKey(key))
                 {
-                m_Hashes.Remove(row.ItemArray);
-                Remove(row);
+                m_Hashes.Remove(key);
+                foreach (DataRow r in Rows)
+                    {
+                    if (RowKey(r.ItemArray) == key)
+                        {
+                        Rows.Remove(r);
+                        break;
+                        }
+                    }
                 return true;
                 }
             return false;
@@ -117,8 +128,19 @@ namespace SearchTableWorks
 
 		public bool Contains(DataRow row)
 			{
-            return m_Hashes.ContainsKey(row.ItemArray);
+            return m_Hashes.ContainsKey(RowKey(row.ItemArray));
 			}
+
+        private static string RowKey(object[] cells)
+            {
+            StringBuilder sb = new StringBuilder();
+            foreach (object cell in cells)
+                {
+                sb.Append(Convert.ToString(cell, CultureInfo.InvariantCulture));
+                sb.Append('\u001F');
+                }
+            return sb.ToString();
+            }
 
 		public bool Equals(SearchDataTable other)
 			{
@@ -136,6 +158,8 @@ namespace SearchTableWorks
                                                         out DataTable table)
 			{
             table = new DataTable();
+            foreach (DataColumn column in Columns)
+                table.Columns.Add(column.ColumnName, column.DataType);
 
             string searchString;
             string sortString;
@@ -225,12 +249,12 @@ namespace SearchTableWorks
             sb.Append("Category = '");
             sb.Append(cat);
             sb.Append("' ");
-            sb.Append("AND ");
-            switch (value.GetType().ToString())
+            if (value != null) sb.Append("AND ");
+            switch (value == null ? "" : value.GetType().ToString())
                 {
                 case "System.Double":
                     sb.Append("NumericValue = "); 
-                    sb.Append(value);
+                    sb.Append(((double)value).ToString("R", CultureInfo.InvariantCulture));
                     colType = "NumericValue ASC";
                     break;
                 case "System.String":
@@ -578,7 +602,7 @@ namespace SearchTableWorks
 
                         if (r["Value"] != null && r["Value"].ToString() != "")
                             nr[sb.ToString()] = r["Value"];
-                        else if (r["NumericValue"] != null)
+                        else if (r["NumericValue"] != null && r["NumericValue"] != DBNull.Value)
                             nr[sb.ToString()] = r["NumericValue"];
                         else
                             nr[sb.ToString()] = r["Id"];
