@@ -92,9 +92,9 @@ namespace SearchTableWorks
             {
                 get
                 {
-                    // Only languages with at least one LanguageDependentInfo row of type 1 for the
-                    // given language are returned.
-                    return "SELECT LanguageDependentInfo.LangId FROM LanguageDependentInfo GROUP BY LanguageDependentInfo.LanguageDependentInfoTypeID, LanguageDependentInfo.LanguageID HAVING (((LanguageDependentInfo.LanguageDependentInfoTypeID)=1) AND ((LanguageDependentInfo.LanguageID)=[langId]));";
+                    // Only languages with at least one LanguageDependentInfo row of type 1 are
+                    // returned.
+                    return "SELECT LanguageDependentInfo.LanguageID FROM LanguageDependentInfo GROUP BY LanguageDependentInfo.LanguageDependentInfoTypeID, LanguageDependentInfo.LanguageID HAVING (((LanguageDependentInfo.LanguageDependentInfoTypeID)=1));";
                 }
             }
         }

@@ -198,9 +198,8 @@ namespace Tests.SearchTableWorks
                 Assert.True(manager.IsLangIdInSearchTable(German));
                 Assert.False(manager.IsLangIdInSearchTable(1036));
                 Assert.True(manager.IsLangIdInDatabase(English));
-                // Its SQL names LanguageDependentInfo.LangId and [langId], no columns, which JET
-                // takes as parameters; none is given, so the query fails and the list is null.
-                Assert.Null(manager.GetUsedLanguageList());
+                // The languages that hold names.
+                Assert.Equal(new[] { 0, German, English }, manager.GetUsedLanguageList().OrderBy(lcid => lcid));
             }
         }
 
