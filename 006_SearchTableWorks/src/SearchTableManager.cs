@@ -524,7 +524,7 @@ namespace SearchTableWorks
                 oleDatabaseConnection.Open();
                 if (oleDatabaseConnection.State == ConnectionState.Open)
                 {
-                    using OleDatabaseCommand command = new OleDatabaseCommand(oleDatabaseConnection.Reference, "SELECT COUNT(ArticleNodeID) FROM SearchTable;");
+                    using OleDatabaseCommand command = new OleDatabaseCommand(oleDatabaseConnection.Reference, string.Format("SELECT COUNT(*) FROM [{0}];", tableName));
                     var tableObj = command.Execute();
                     if (tableObj is DataTable table)
                     {
@@ -737,8 +737,8 @@ namespace SearchTableWorks
                 table = new DataTable();
                 if (_searchTableType == SearchTableType.Article)
                 {
-                    // The ArticleNodeId column is added only for article tables, yet rows below
-                    // always write ArticleNodeId.
+                    // The ArticleNodeId column is added only for article tables, and rows below
+                    // write ArticleNodeId only when the column is present.
                     table.Columns.Add("ArticleNodeId");
                 }
 
@@ -860,7 +860,10 @@ namespace SearchTableWorks
                         else
                         {
                             newRow = table.NewRow();
-                            newRow["ArticleNodeId"] = newArticleId;
+                            if (table.Columns.Contains("ArticleNodeId"))
+                            {
+                                newRow["ArticleNodeId"] = newArticleId;
+                            }
                             table.Rows.Add(newRow);
                             newIdRows.Add(newArticleId, newRow);
                         }
@@ -930,8 +933,8 @@ namespace SearchTableWorks
                 queryResult = PreFilterDbTable(langId);
             }
             // A copy is returned so callers cannot change the cached table. If the load left
-            // _table null, this throws.
-            table = _table.Copy();
+            // _table null, table is null and the load result is returned.
+            table = _table?.Copy();
             return queryResult;
         }
 

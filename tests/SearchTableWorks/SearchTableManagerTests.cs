@@ -95,6 +95,10 @@ namespace Tests.SearchTableWorks
             {
                 Assert.Equal(NonQueryResult.OK, Build(manager, LampInfos));
                 Assert.False(manager.DoesTableExist("SearchTable"));
+                // Queried as the article table is, a row a lamp, without the article column.
+                DataTable info;
+                Assert.Equal(QueryResult.ok, manager.GetArticleInfoTable(English, out info, null, false, LampInfos));
+                Assert.Equal(new[] { "LED 20W", "LED 35W" }, info.Rows.Cast<DataRow>().Select(row => (string)row["Lamp_Name"]).OrderBy(name => name));
             }
 
             var names = Rows("LampSearchTable", "LanguageId = 2057 AND Category = 'Name'");
