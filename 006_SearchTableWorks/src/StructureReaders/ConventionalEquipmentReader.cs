@@ -156,6 +156,10 @@ namespace SearchTableWorks.StructureReaders
                     }
                     foreach (var lampData in lampDatas)
                     {
+                        if (lampData.Equip == null)
+                        {
+                            continue;
+                        }
                         foreach (var langId in langIds)
                         {
                             var tmpEntry = new SearchTableEntry(articleId, langId, productPart, searchCategory, lampData.Lamp.ID, lampData.Equip.ID);
