@@ -450,9 +450,9 @@ namespace PhotometryExport
                 return res;
             }
 
-            // This setter only writes to the single line at the start of the intensity block, and
-            // it writes each row's ToString() result there. The StringBuilders are built but never
-            // read.
+            // This setter writes each intensity to its own line in the intensity block, which the
+            // getter reads after the gamma angles, one chunk of NrGAngles lines per row. The
+            // StringBuilders are built but never read.
             set
             {
                 StringBuilder test = new StringBuilder();
@@ -464,9 +464,10 @@ namespace PhotometryExport
                     }
                     test.AppendLine();
                 }
-                for (int i = 0; i < NrGAngles; i++)
+                for (int i = 0; i < NumOfChunks; i++)
                 {
-                    m_TextFileContent[36 + NrCPlanes + (NrStdEquipments * 6)] = value[i].ToString();
+                    for (int j = 0; j < NrGAngles; j++)
+                        m_TextFileContent[36 + NrCPlanes + NrGAngles + (NrStdEquipments * 6) + i * NrGAngles + j] = value[i][j].ToString();
                 }
 
                 test = new StringBuilder();
@@ -715,6 +716,8 @@ namespace PhotometryExport
         byte[] ConvertToIES02()
         {
             double factor;
+            var storedLenght = m_TextFileContent[12];
+            var storedWidth = m_TextFileContent[13];
             SetDimensions();
             StringBuilder fileContent = new StringBuilder();
             ASCIIEncoding ccsid850 = new ASCIIEncoding();
@@ -902,10 +905,13 @@ namespace PhotometryExport
 
             }
             
-            // The added closing plane reuses the first block's intensities, with the same factor
-            // and without ConversionFactor.
+            // The added closing plane reuses the first block's intensities, scaled the same way
+            // as the blocks written above.
             if (result)
                 AddMissingHorizontalAngleValues(ref fileContent, IValues, factor);
+
+            m_TextFileContent[12] = storedLenght;
+            m_TextFileContent[13] = storedWidth;
 
             return m_BinaryFileData = ccsid850.GetBytes(fileContent.ToString());
         }
@@ -985,8 +991,8 @@ namespace PhotometryExport
             }
             else if (Lenght == 0.0)
             {
-                Lenght = -Lenght;
-                Width = -Lenght;
+                Lenght = -Width;
+                Width = -Width;
             }
         }
         /// <summary>
@@ -1167,7 +1173,9 @@ namespace PhotometryExport
         {
             foreach (var i in values[0])
             {
-                var temp = (i * factor).ToString(" " + IvaluesFormat, CultureInfo.InvariantCulture);
+                var temp = (Symmetry != 3 && Math.Abs(ConversionFactor - 0.0) > double.Epsilon)
+                    ? (i * factor * ConversionFactor).ToString(" " + IvaluesFormat, CultureInfo.InvariantCulture)
+                    : (i * factor).ToString(" " + IvaluesFormat, CultureInfo.InvariantCulture);
                 fileContent.Append(temp);
             }
             fileContent.Append("\r\n");
