@@ -1710,7 +1710,7 @@ namespace Structure.Repositories
 
             OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parCollection = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
             OleDatabaseCommandParameter infoType = new OleDatabaseCommandParameter("InfoType", OleDbType.Integer, (int)InformationTypes.MarkedDeleted);
-            OleDatabaseCommandParameter statusParam = new OleDatabaseCommandParameter("StatusDeleted", OleDbType.Integer, Convert.ToString((int)NodeMarkings.MarkedDeletedValue));
+            OleDatabaseCommandParameter statusParam = new OleDatabaseCommandParameter("StatusDeleted", OleDbType.VarWChar, Convert.ToString((int)NodeMarkings.MarkedDeletedValue));
             parCollection.Add(infoType);
             parCollection.Add(statusParam);
             DataTable deletedLamps = ExecuteDBQuery(@"SELECT InformationLink.ParentID AS ID
