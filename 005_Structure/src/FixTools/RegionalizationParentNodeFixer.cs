@@ -12,7 +12,8 @@ namespace Structure.FixTools
             dba.OpenDBConnection();
             
             // Nodes of types 7, 33 and 34, or of the regionalization subtype, that are still
-            // linked under the Pool top node are moved to the Assigned top node.
+            // linked under the Assigned top node are moved to the Pool top node, where the
+            // country and region repositories read them.
             var childNodeTypeIds =new [] { 7, 33, 34}.Select(x => x.ToString());
             var strSQl = string.Format("UPDATE NodeLink " +
                                          "SET NodeLink.ParentID = {3} " +

@@ -107,7 +107,7 @@ namespace Structure.PhotometryCorrection.Implementation
         /// <param name="inputLdcFile">The input LDC file.</param>
         /// <param name="outputLdcFile">The corrected output file.</param>
         /// <returns>
-        ///     Returns true if the file did not have to be corrected, returns false if the file was corrected.
+        ///     Returns true if the file was corrected, returns false if the file did not have to be corrected.
         ///     If an error occurs while parsing the input file or exporting the corrected input, false is also returned.
         /// </returns>
         public bool TryCorrectITablesInAbsolutePhotometryFile(File inputLdcFile, out File outputLdcFile)
@@ -135,12 +135,12 @@ namespace Structure.PhotometryCorrection.Implementation
             }
 
             //validate, whether it was really necessary for the file to be corrected or not
-            bool fileNeededNoTransformation = Math.Abs(lor - 1d) < 0.005;
+            bool fileWasCorrected = Math.Abs(lor - 1d) < 0.005;
             // The output is always exported, even when nothing was corrected, and it keeps the
             // other properties of a clone of the input file.
             outputLdcFile = ExportPhotometryAsStructureFileByFileType(inputLdcFile, fileType, correctedPhotometryData);
 
-            return fileNeededNoTransformation;
+            return fileWasCorrected;
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace Structure.PhotometryCorrection.Implementation
         /// <param name="contentStream">The content stream.</param>
         /// <param name="outputLdcFileAsByteArray">The output LDC file as byte array.</param>
         /// <returns>
-        ///   <c>true</c> if the file did not have to be corrected, returns false if the file was corrected.
+        ///   <c>true</c> if the file was corrected, returns false if the file did not have to be corrected.
         ///   If an error occurs while parsing the input file or exporting the corrected input, false is also returned.
         /// </returns>
         /// <exception cref="System.ArgumentNullException">contentStream</exception>
@@ -177,11 +177,11 @@ namespace Structure.PhotometryCorrection.Implementation
             }
 
             //validate, whether it was really necessary for the file to be corrected or not
-            bool fileNeededNoTransformation = Math.Abs(lor - 1d) < 0.005;
+            bool fileWasCorrected = Math.Abs(lor - 1d) < 0.005;
             // Output is UTF-8 encoded, in IES or LDT form depending on the detected type.
             outputLdcFileAsByteArray = ExportPhotometryAsByteArrayByFileType(fileType, correctedPhotometryData);
 
-            return fileNeededNoTransformation;
+            return fileWasCorrected;
         }
 
         #endregion
