@@ -18,8 +18,8 @@ using static Tests.SearchTableWorks.SearchTableDatabase;
 namespace Tests.CatalogueJobs
 {
     /// <summary>
-    /// The catalogue's start on a database without search table and on one it cannot read (C1),
-    /// its close (C12), and the rules of its search support.
+    /// The catalogue's start on a database without search table and on one it cannot read,
+    /// its close, and the rules of its search support.
     /// </summary>
     [Collection("Catalogue window")]
     public class CatalogueStartTests

@@ -12,7 +12,7 @@ using static Tests.SearchTableWorks.SearchTableDatabase;
 namespace Tests.CatalogueJobs
 {
     /// <summary>
-    /// The catalogue window's start, search, details and tabs (C1-C5) on the example articles
+    /// The catalogue window's start, search, details and tabs on the example articles
     /// DL-100, DL-200 (2000 lm) and PL-300 (3500 lm).
     /// </summary>
     [Collection("Catalogue window")]

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.CatalogueActions
 {
     /// <summary>
-    /// The action buttons of the catalogue window (C6-C9) on the example articles DL-100 and
+    /// The action buttons of the catalogue window on the example articles DL-100 and
     /// PL-300 (LDT) and DL-200 (IES). The window's start deletes the PDFs of the folder, and the
     /// host stand-in and the inbox are the process's, so no other catalogue window runs meanwhile.
     /// </summary>

@@ -18,8 +18,8 @@ using Xunit;
 namespace Tests.CatalogueUpdates
 {
     /// <summary>
-    /// The catalogue's update check (C10), its start of the updater (C11) and its closing with the
-    /// host program (C12). In the collection of the other catalogue window tests, as they share the
+    /// The catalogue's update check, its start of the updater and its closing with the
+    /// host program. In the collection of the other catalogue window tests, as they share the
     /// registry setting and the host program's process name.
     /// </summary>
     [Collection("Catalogue window")]
@@ -32,7 +32,7 @@ namespace Tests.CatalogueUpdates
         [InlineData(NewerRelease, 2030, true, true)]
         [InlineData("0.0", 2000, true, false)]
         [InlineData(NewerRelease, 2030, false, false)]
-        public void C10_TheUpdateTabListsWhatTheServerHoldsNewerWithItsSizeAndTheBadgeShowsIt(string release, int databaseUpdateYear, bool reachable, bool listed)
+        public void TheUpdateTabListsWhatTheServerHoldsNewerWithItsSizeAndTheBadgeShowsIt(string release, int databaseUpdateYear, bool reachable, bool listed)
         {
             using (var catalogue = new UpdateCatalogue(release, new DateTime(databaseUpdateYear, 1, 1), reachable))
             {
@@ -47,7 +47,7 @@ namespace Tests.CatalogueUpdates
         }
 
         [Fact]
-        public void C11_EachLinkStartsTheUpdaterWithWhatTheUpdaterReadsBack()
+        public void EachLinkStartsTheUpdaterWithWhatTheUpdaterReadsBack()
         {
             // The catalogue starts the updater beside the running program, which in this process is the
             // test host: CatalogueDriver (in a process of its own beside a copy of the catalogue) clicks.
@@ -83,7 +83,7 @@ namespace Tests.CatalogueUpdates
         }
 
         [Fact]
-        public void C12_WhenNotStandAloneTheCatalogueClosesWhenTheHostProgramEnds()
+        public void WhenNotStandAloneTheCatalogueClosesWhenTheHostProgramEnds()
         {
             // The shipped resource says stand-alone. A copy of the catalogue gets a culture satellite
             // saying constBoolIsStandAlone=false for en-GB, the culture it is started in, so that its

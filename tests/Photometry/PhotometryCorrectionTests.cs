@@ -12,7 +12,7 @@ using StructurePhotometry = Structure.Photometry;
 namespace Tests.Photometry
 {
     /// <summary>
-    /// L7: classify photometry as absolute, relative or derated, convert relative photometry to
+    /// Classify photometry as absolute, relative or derated, convert relative photometry to
     /// absolute and correct the I-table, on the example LDT and IES files and variants of them.
     /// The example LDT is relative: 2000 lm lamp, intensities 255 ... 0 cd/klm whose flux integral
     /// gives a light output ratio of 79.685 % (header 79.7); the IES holds the same distribution in cd.

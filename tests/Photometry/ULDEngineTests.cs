@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests.Photometry
 {
     /// <summary>
-    /// L6: an article saved through DBA in a catalogue database made from the template, with the
+    /// An article saved through DBA in a catalogue database made from the template, with the
     /// example LDT as its photometry, is loaded again and sent as ULD to the host's project, its
     /// user database and a file. The host stand-in's inbox (DIALUX_INBOX) shows what arrived.
     /// Shares a collection with the photometry tests: both use the static ToolSettingsAccess.

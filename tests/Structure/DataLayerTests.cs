@@ -13,7 +13,7 @@ using static Tests.StructureData.TemplateDatabase;
 namespace Tests.StructureData
 {
     /// <summary>
-    /// L3: a catalogue database made from the template, filled and read through DBA.
+    /// A catalogue database made from the template, filled and read through DBA.
     /// </summary>
     public class DataLayerTests
     {

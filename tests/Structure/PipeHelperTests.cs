@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests.StructureData
 {
     /// <summary>
-    /// L9: a named-pipe message is read back part by part.
+    /// A named-pipe message is read back part by part.
     /// </summary>
     public class PipeHelperTests
     {

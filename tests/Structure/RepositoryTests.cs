@@ -11,7 +11,7 @@ using static Tests.StructureData.TemplateDatabase;
 namespace Tests.StructureData
 {
     /// <summary>
-    /// L3 purposes DBA has no members for, stored and read through the repositories that do the
+    /// Purposes DBA has no members for, stored and read through the repositories that do the
     /// work. The repositories are internal to Structure and resolve each other through the locator
     /// DBA builds, so the tests take them from that locator, as DBA does.
     /// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.StructureUpdate
 {
     /// <summary>
-    /// L5: the LUMsearch attribute XML goes into a catalogue database; attribute values are kept
+    /// The LUMsearch attribute XML goes into a catalogue database; attribute values are kept
     /// per article and in templates.
     /// </summary>
     public class LumSearchAttributeTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.StructureUpdate
 {
     /// <summary>
-    /// L4: DatabaseStructureUpdater brings a catalogue database made by the template up to date:
+    /// DatabaseStructureUpdater brings a catalogue database made by the template up to date:
     /// missing tables and columns from the template, the enums, and the fixers its version needs.
     /// The faults below are those the fixers look for; each assertion reads the fixed rows.
     /// </summary>

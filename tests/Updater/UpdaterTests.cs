@@ -76,7 +76,7 @@ namespace Tests.Updater
         }
 
         [Fact]
-        public void U1_ReplacesTheDatabaseDeletesDownloadsKeepsTheBackupAndRestartsTheCatalogue()
+        public void ReplacesTheDatabaseDeletesDownloadsKeepsTheBackupAndRestartsTheCatalogue()
         {
             string database = this.PathOf("Catalogue.dxb");
             File.WriteAllText(database, "old database");
@@ -93,7 +93,7 @@ namespace Tests.Updater
         }
 
         [Fact]
-        public void U1_TheProgramUpdateDownloadsAndStartsTheSetup()
+        public void TheProgramUpdateDownloadsAndStartsTheSetup()
         {
             string database = this.PathOf("Catalogue.dxb");
             File.WriteAllText(database, "database");
@@ -105,7 +105,7 @@ namespace Tests.Updater
         }
 
         [Fact]
-        public void U2_UpdatesEveryDatabaseOfTheUpdateXmlAndRestartsTheCatalogueOnce()
+        public void UpdatesEveryDatabaseOfTheUpdateXmlAndRestartsTheCatalogueOnce()
         {
             var databases = new[] { "a", "b" }.Select(name =>
                 {
@@ -131,7 +131,7 @@ namespace Tests.Updater
         }
 
         [Fact]
-        public void U3_MissingArgumentsGiveTheStatusAndALogEntry()
+        public void MissingArgumentsGiveTheStatusAndALogEntry()
         {
             Assert.Empty(this.Run(this.CatalogueStandIn(), "2057 2057", "", "up", "info", "index", "", "3", "1", "1", "1", this.PathOf("log.txt")));
 
@@ -140,7 +140,7 @@ namespace Tests.Updater
         }
 
         [Fact]
-        public void U3_AnUnreachableIndexIsTriedThreeTimesThenReportedAndTheDatabaseStays()
+        public void AnUnreachableIndexIsTriedThreeTimesThenReportedAndTheDatabaseStays()
         {
             string database = this.PathOf("Catalogue.dxb");
             File.WriteAllText(database, "old database");
