@@ -716,9 +716,6 @@ namespace PhotometryExport
         byte[] ConvertToIES02()
         {
             double factor;
-            var storedLenght = m_TextFileContent[12];
-            var storedWidth = m_TextFileContent[13];
-            SetDimensions();
             StringBuilder fileContent = new StringBuilder();
             ASCIIEncoding ccsid850 = new ASCIIEncoding();
 
@@ -910,9 +907,6 @@ namespace PhotometryExport
             if (result)
                 AddMissingHorizontalAngleValues(ref fileContent, IValues, factor);
 
-            m_TextFileContent[12] = storedLenght;
-            m_TextFileContent[13] = storedWidth;
-
             return m_BinaryFileData = ccsid850.GetBytes(fileContent.ToString());
         }
         /// <summary>
@@ -979,22 +973,6 @@ namespace PhotometryExport
             fileContent.Append("\r\n");
         }
 
-        /// <summary>
-        /// Checks for pecularities in measurement dimensions
-        /// </summary>
-        void SetDimensions()
-        {
-            if (Width == 0.0)
-            {
-                Width = -Lenght;
-                Lenght = -Lenght;
-            }
-            else if (Lenght == 0.0)
-            {
-                Lenght = -Width;
-                Width = -Width;
-            }
-        }
         /// <summary>
         /// Appends typical info to file content including luminaire and equipment information basic measurement description
         /// </summary>

@@ -26,12 +26,6 @@ namespace Structure.FixTools
                     var tplLanguages = tpl.Dba.GetLampTypeList(0, false);
                     var prodLanguages = prod.Dba.GetLampTypeList(0, false);
 
-                    // If the product already has every template lamp type, the whole sync is skipped.
-                    if (tplLanguages.All(t => prodLanguages.Any(x => x.Content.ToLower().Equals(t.Content.ToLower()))))
-                    {
-                        return;
-                    }
-
                     foreach (LanguageDependentInformation tplLampType in tplLanguages)
                     {
                         if (!prodLanguages.Any(x => x.Content.ToLower().Equals(tplLampType.Content.ToLower())))
