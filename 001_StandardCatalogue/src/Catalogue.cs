@@ -375,7 +375,7 @@ namespace StandardCatalogue
                                 {
                                     if (greatGrandChild.Attributes == null || greatGrandChild.Attributes.Count <= 0)
                                     {
-                                        return;
+                                        continue;
                                     }
 
                                     var expr = new ClickAreaExpr();
@@ -386,7 +386,7 @@ namespace StandardCatalogue
                                     {
                                         if (coords.Attributes == null || coords.Attributes.Count <= 0)
                                         {
-                                            return;
+                                            continue;
                                         }
 
                                         var attr = coords.Attributes[0];
@@ -1108,10 +1108,10 @@ namespace StandardCatalogue
             if (this._resultFields == null)
             {
                 this._resultFields = NewDbSupporter.ColumnsToEnumList(CatalogueResource.constQueryFields, ",");
-            }
 
-            // add article node id
-            this._resultFields.Add(new KeyValuePair<int, int>(0, 48));
+                // add article node id
+                this._resultFields.Add(new KeyValuePair<int, int>(0, 48));
+            }
 
             this.FillList(this._newDbAccess.GetResultTable(this._databaseLanguageId, args.RemainingIds, this._resultFields));
         }

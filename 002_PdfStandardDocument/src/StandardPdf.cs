@@ -367,13 +367,12 @@ namespace PdfStandardDocument
             {
                 _ecrion.Render();
             }
-            catch (Exception ex)
+            finally
             {
-  
+                // Temporary files are removed whether or not rendering threw; an error goes on to
+                // the caller.
+                _ecrion.DeleteTempFiles();
             }
-
-            // Temporary files are removed whether or not rendering threw.
-            _ecrion.DeleteTempFiles();
         }
 
         private void InitPolarSettings()
@@ -896,6 +895,7 @@ namespace PdfStandardDocument
                 return string.Empty;
             }
 
+            _photometricGeometryIds?.Clear();
             GetPhotometricGeometries(article.GeometryCombis);
             
             // The notice appears only when more than one distinct photometry ID was collected.
@@ -958,12 +958,12 @@ namespace PdfStandardDocument
 
         private void GetPhotometricGeometries(IEnumerable<GeometryCombi> geometryCombis)
         {
-            // The list is reused between articles and cleared on each call.
+            // The list is reused between articles; AssignNoticeLdc clears it before the outermost
+            // call, so the nested calls add to it.
             if (_photometricGeometryIds == null)
             {
                 _photometricGeometryIds = new List<int>();
             }
-            _photometricGeometryIds.Clear();
 
             if (geometryCombis == null)
             {
@@ -1001,9 +1001,9 @@ namespace PdfStandardDocument
                             }
                         }
                     }
-
-                    GetPhotometricGeometries(geometryCombi.GeometryCombis);
                 }
+
+                GetPhotometricGeometries(geometryCombi.GeometryCombis);
 
                 foreach (var geometryOptional in geometryCombi.GeometryOptionals)
                 {

@@ -3,6 +3,7 @@ using Structure.LUMsearchManufFeatures;
 using StructureEnums;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -592,9 +593,9 @@ namespace Structure
                         return DateTime.Now.Date; // no date -> available
                     DateTime expiration;
                     // A string that fails to parse leaves DateTime.MinValue, which is returned.
-                    // Parsing and formatting both use the current culture, so a value written
-                    // under one culture may not read back under another.
-                    DateTime.TryParse(strExpiraton, out expiration);
+                    // Parsing and formatting both use the invariant culture, so a value written
+                    // under one culture reads back under another.
+                    DateTime.TryParse(strExpiraton, CultureInfo.InvariantCulture, DateTimeStyles.None, out expiration);
                     return expiration;
                 }
                 catch
@@ -609,12 +610,12 @@ namespace Structure
                 try
                 {
                     // Only the date part is stored; the time of day is dropped.
-                    string dateString = Convert.ToString(value.Date);
+                    string dateString = Convert.ToString(value.Date, CultureInfo.InvariantCulture);
                     SetDialDefinedInfoValue(InfoTypes.ExpirationDate, dateString);
                 }
                 catch
                 {
-                    string dateString = Convert.ToString(DateTime.Now.Date);
+                    string dateString = Convert.ToString(DateTime.Now.Date, CultureInfo.InvariantCulture);
                     SetDialDefinedInfoValue(InfoTypes.ExpirationDate, dateString);
                 }
             }

@@ -3,6 +3,7 @@ using System.Linq;
 using StructureEnums;
 using System;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Dial.Dialux.LuminaireData.LuminaireDataTools;
 using Dial.Dialux.UnifiedLuminaireData;
@@ -26,9 +27,34 @@ namespace Structure
 		{
 			using (FileStream fs = System.IO.File.Open(filePath, FileMode.Open))
 			{
-				BinaryFormatter formatter = new BinaryFormatter();
+				BinaryFormatter formatter = new BinaryFormatter { Binder = new ArticleSerializationBinder() };
 				return (Article)formatter.Deserialize(fs);
 			}
+		}
+	}
+
+	/// <summary>
+	/// Lets an article file name only the types an article is made of: the types of this library,
+	/// and the generic collections of mscorlib over them or over primitive types. Any other type is
+	/// refused before it is created.
+	/// </summary>
+	internal sealed class ArticleSerializationBinder : SerializationBinder
+	{
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = Type.GetType(typeName + ", " + assemblyName, true);
+			if (!IsArticleType(type))
+				throw new SerializationException("An article file cannot hold the type " + type.FullName + ".");
+			return type;
+		}
+
+		private static bool IsArticleType(Type type)
+		{
+			if (type.IsArray)
+				return IsArticleType(type.GetElementType());
+			if (type.Assembly == typeof(Article).Assembly || type.IsPrimitive || type == typeof(string) || type == typeof(DateTime) || type == typeof(decimal) || type == typeof(Guid))
+				return true;
+			return type.IsGenericType && type.Assembly == typeof(object).Assembly && type.Namespace == "System.Collections.Generic" && type.GetGenericArguments().All(IsArticleType);
 		}
 	}
 

@@ -106,8 +106,8 @@ namespace Structure {
       
       valueBytes.AddRange(value2);
 
-      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
       valueBytes.AddRange(BitConverter.GetBytes((int)0)); //SubParts
+      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
 
       return valueBytes.ToArray();
     }
@@ -121,7 +121,6 @@ namespace Structure {
 
       valueBytes.AddRange(value2);
 
-      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
       if (parts != null) {
         valueBytes.AddRange(BitConverter.GetBytes(parts.Count));
         foreach (byte[] part in parts) {
@@ -130,6 +129,7 @@ namespace Structure {
       } else {
         valueBytes.AddRange(BitConverter.GetBytes((int)0)); //SubParts
       }
+      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
 
       return valueBytes.ToArray();
     }
@@ -140,8 +140,8 @@ namespace Structure {
       byte[] value2 = BitConverter.GetBytes(value);
       valueBytes.AddRange(BitConverter.GetBytes(value2.Length));
       valueBytes.AddRange(value2);
-      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
       valueBytes.AddRange(BitConverter.GetBytes((int)0)); //SubParts
+      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
 
       return valueBytes.ToArray();
     }
@@ -152,8 +152,8 @@ namespace Structure {
       valueBytes.AddRange(BitConverter.GetBytes(value.Length));
       for (int i = 0; i < value.Length; i++)
         valueBytes.AddRange(BitConverter.GetBytes(value[i]));
-      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
       valueBytes.AddRange(BitConverter.GetBytes((int)0)); //SubParts
+      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
 
       return valueBytes.ToArray();
     }
@@ -164,8 +164,8 @@ namespace Structure {
       byte[] value2 = BitConverter.GetBytes(value);
       valueBytes.AddRange(BitConverter.GetBytes(value2.Length));
       valueBytes.AddRange(value2);
-      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
       valueBytes.AddRange(BitConverter.GetBytes((int)0)); //SubParts
+      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
 
       return valueBytes.ToArray();
     }
@@ -176,8 +176,8 @@ namespace Structure {
     
       valueBytes.AddRange(BitConverter.GetBytes(value.Length));
       valueBytes.AddRange(value);
-      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
       valueBytes.AddRange(BitConverter.GetBytes((int)0)); //SubParts
+      valueBytes.InsertRange(0, BitConverter.GetBytes(valueBytes.Count + 4));
 
       return valueBytes.ToArray();
     }

@@ -35,6 +35,12 @@ namespace SearchTableWorks
                 Add(row);
             }
 
+        // Clone makes its copy through this, since the table has no parameterless constructor.
+        protected override DataTable CreateInstance()
+            {
+            return new SearchDataTable(m_LanguageId);
+            }
+
 		public bool Add(DataRow row)
 			{
             return Add(row.ItemArray);
@@ -333,7 +339,8 @@ namespace SearchTableWorks
 
             try
                 {
-                StringBuilder filter = new StringBuilder("ArticleNodeId IN ( ");
+                // An empty id list has nothing to put in IN ( ), so it selects no row.
+                StringBuilder filter = new StringBuilder(articleIds.Count == 0 ? "false" : "ArticleNodeId IN ( ");
                 int ii = articleIds.Count;
                 for (int j = 0; j < ii; j++)
                     {
@@ -388,7 +395,8 @@ namespace SearchTableWorks
 
             try
                 {
-                StringBuilder filter = new StringBuilder("ArticleNodeId IN ( ");
+                // An empty id list has nothing to put in IN ( ), so it selects no row.
+                StringBuilder filter = new StringBuilder(articleIds.Count == 0 ? "false" : "ArticleNodeId IN ( ");
                 int ii = articleIds.Count;
                 for (int j = 0; j < ii; j++)
                     {

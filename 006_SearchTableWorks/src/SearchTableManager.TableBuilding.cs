@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Data.OleDb;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -170,7 +171,7 @@ namespace SearchTableWorks
                 // column.
                 case "System.Double" :
                     sb.Append("NumericValue = ");
-                    sb.Append(entry.Value.ToString());
+                    sb.Append(((double)entry.Value).ToString("R", CultureInfo.InvariantCulture));
                     sortType = "NumericValue ASC";
                     break;
                 case "System.String":
@@ -1074,8 +1075,9 @@ namespace SearchTableWorks
             _oleDatabaseAccess.CloseDBConnection();
 
             // When both tables are requested and the first pass ended with OK, the second build
-            // starts with the stored settings, and OnFinished is not raised for this pass.
-            if (_buildBothSearchTables && e.Result is NonQueryResult && ((NonQueryResult)e.Result) == NonQueryResult.OK)
+            // starts with the stored settings, and OnFinished is not raised for this pass. A
+            // cancelled or failed pass has no result to read.
+            if (_buildBothSearchTables && !e.Cancelled && e.Error == null && e.Result is NonQueryResult && ((NonQueryResult)e.Result) == NonQueryResult.OK)
             {
                 BuildSearchTableInDb(_langIds,
                                      _infosToUse,
@@ -1094,7 +1096,7 @@ namespace SearchTableWorks
                 {
                     string returnValue;
 
-                    if (e.Result is NonQueryResult && ((NonQueryResult)e.Result) == NonQueryResult.OK)
+                    if (!e.Cancelled && e.Error == null && e.Result is NonQueryResult && ((NonQueryResult)e.Result) == NonQueryResult.OK)
                     {
                         returnValue = "SearchTable updated";
                     }

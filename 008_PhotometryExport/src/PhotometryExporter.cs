@@ -1738,10 +1738,9 @@ namespace PhotometryExport
             }
             catch (Exception e)
             {
-                // _errors.Add throws on a duplicate key, so a second correction failure in the
-                // same export would escape this catch. The other error paths use AddError, which
-                // ignores repeats.
-                _errors.Add("Correction of wrong converted photometry files from relative to absolute", e);
+                // AddError keeps the first failure under this key, so a second correction failure
+                // in the same export does not throw out of this catch.
+                AddError("Correction of wrong converted photometry files from relative to absolute", e);
             }
         }
 
@@ -2520,7 +2519,7 @@ namespace PhotometryExport
             }
             // For a module, origPower becomes the sum of channel fluxes and loadPrevEquipment the
             // sum of channel loads, which overrides the value set just above.
-            if (lamps?[0]?.Module != null)
+            if (lamps?.FirstOrDefault()?.Module != null)
             {
                 if (lamps?[0]?.Equip != null)
                 {
@@ -2639,7 +2638,7 @@ namespace PhotometryExport
             var lampsPower = singleLampPower.ToString("#0.###", CultureInfo.InvariantCulture);
             // With an absolute lamp, or with a negative source lumen value and no module, the
             // lumen-per-lamp field is written as -1, the IES marker for absolute photometry.
-            if (lamps != null && lamps.Any() && (lamps[0].Lamp?.LampData != null && lamps[0].Lamp.LampData.IsAbsolutePhotometry) || (lampsPowerInitial < 0 && lamps?[0]?.Module == null))
+            if (lamps != null && lamps.Any() && (lamps[0].Lamp?.LampData != null && lamps[0].Lamp.LampData.IsAbsolutePhotometry) || (lampsPowerInitial < 0 && lamps?.FirstOrDefault()?.Module == null))
             {
                 lampsPower = "-1";
             }
@@ -2796,7 +2795,7 @@ namespace PhotometryExport
                 {
                     ldcLines[indexOffset + (int)MultipleUseLinePos.NrLamps + 1] = lampsPrevEquipment.ToString("0", CultureInfo.InvariantCulture);
                     ldcLines[indexOffset + (int)MultipleUseLinePos.LumenPerLamp + 1] = lampsPower;
-                    multipleUseLine[(int)MultipleUseLinePos.Wattage] = loadPrevEquipment.ToString("#0.###", CultureInfo.InvariantCulture);
+                    ldcLines[indexOffset + (int)MultipleUseLinePos.Wattage + 1] = loadPrevEquipment.ToString("#0.###", CultureInfo.InvariantCulture);
                 }
 
                 if (!hasModel)
@@ -2822,7 +2821,7 @@ namespace PhotometryExport
                     {
                         DoIESDimensions(ref tempLeoWidth, ref tempLeoLength, ref caseHeight, isRound, rotateIES);
 
-                        multipleUseLine[(int)MultipleUseLinePos.UnitsType] = "2";
+                        ldcLines[indexOffset + (int)MultipleUseLinePos.UnitsType + 1] = "2";
                         if (tempLeoLength == 0 || tempLeoWidth == 0)
                         {
                             ldcLines[indexOffset + (int)MultipleUseLinePos.Width + 1] = leowidth.ToString("#0.###", CultureInfo.InvariantCulture);
@@ -2831,9 +2830,9 @@ namespace PhotometryExport
                         }
                         else
                         {
-                            multipleUseLine[(int)MultipleUseLinePos.Width] = tempLeoWidth.ToString("#0.###", CultureInfo.InvariantCulture);
-                            multipleUseLine[(int)MultipleUseLinePos.Length] = tempLeoLength.ToString("#0.###", CultureInfo.InvariantCulture);
-                            multipleUseLine[(int)MultipleUseLinePos.Height] = cHeight.ToString("#0.###", CultureInfo.InvariantCulture);
+                            ldcLines[indexOffset + (int)MultipleUseLinePos.Width + 1] = tempLeoWidth.ToString("#0.###", CultureInfo.InvariantCulture);
+                            ldcLines[indexOffset + (int)MultipleUseLinePos.Length + 1] = tempLeoLength.ToString("#0.###", CultureInfo.InvariantCulture);
+                            ldcLines[indexOffset + (int)MultipleUseLinePos.Height + 1] = cHeight.ToString("#0.###", CultureInfo.InvariantCulture);
                         }
                     }
                 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data.OleDb;
 using System.IO;
 using System.Linq;
@@ -68,6 +69,9 @@ namespace Tests.CatalogueJobs
             Assert.Equal(2, _window.Do(() => _window.Grid.Rows.Count));
             Assert.Equal(new object[] { string.Empty, "Downlight DL-100", "Downlight DL-200" }, Items("searchBox1"));
             Assert.Equal(new object[] { string.Empty, 2000.0, 3500.0 }, Items("searchBox4"));
+            // Each change of the selection asks for the same fields, the article id once.
+            var fields = _window.Do(() => _window.Get<List<KeyValuePair<int, int>>>("_resultFields").ToList());
+            Assert.Equal(fields.Distinct(), fields);
         }
 
         [Fact]

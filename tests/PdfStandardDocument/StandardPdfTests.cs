@@ -106,6 +106,39 @@ namespace Tests.PdfStandardDocument
         }
 
         [Fact]
+        public void APhotometryInANestedCombinationGivesTheNoticeOfSeveralPhotometries()
+        {
+            var text = Pdf((pdf, dba, file) =>
+            {
+                var articles = Articles(dba, "DL-100");
+                var nested = new GeometryCombi();
+                nested.Geometries.Add(new PhotometricGeometry { ID = 99999 });
+                articles[0].GeometryCombis[0].GeometryCombis.Add(nested);
+                pdf.Translation.NoticeLdcPart = "Each part has its own light distribution";
+                pdf.CreatePdf(articles, 2057, dba, file, Fallback);
+            });
+
+            Assert.Contains("Each part has its own light distribution", text);
+        }
+
+        [Fact]
+        public void ARenderingThatFailsReachesTheCaller()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "missing-" + Guid.NewGuid().ToString("N"), "datasheet.pdf");
+            var dba = new DBA(_database);
+            dba.OpenDBConnection();
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => new StandardPdf { Translation = Texts(), Font = "Arial" }.CreatePdf(Articles(dba, "DL-100"), 2057, dba, file, Fallback));
+            }
+            finally
+            {
+                dba.CloseDBConnection();
+            }
+            Assert.False(System.IO.File.Exists(file));
+        }
+
+        [Fact]
         public void CreateLampPdfListsTheLampData()
         {
             // As the first data sheet of a new process: no font set, no article data sheet made before.

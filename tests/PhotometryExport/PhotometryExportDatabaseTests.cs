@@ -68,6 +68,17 @@ namespace Tests.PhotometryExport
             return iesLines[tilt + 1].Split(' ');
         }
 
+        /// <summary>Replaces Sample.ies, DL-200's photometry, with its checksum, as contents are cached by checksum.</summary>
+        private void ReplaceTheIesSource(StructureFile source)
+        {
+            var parameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
+            {
+                new OleDatabaseCommandParameter("Content", OleDbType.Binary, source.BinaryContent),
+                new OleDatabaseCommandParameter("CheckSum", OleDbType.VarChar, source.Checksum)
+            };
+            Query(dba => dba.ExecuteDBNonQuery("UPDATE FileContent SET BinaryContent = [Content:], CheckSum = [CheckSum:] WHERE ID IN (SELECT FileContentID FROM FileName WHERE Label = 'Sample.ies')", parameters));
+        }
+
         [Fact]
         public void ExportAsLdtWritesOneFilePerArticleWithItsData()
         {
@@ -117,6 +128,26 @@ namespace Tests.PhotometryExport
             Assert.Equal(new[] { "1", "3500" }, values.Take(2));
             Assert.Equal(new[] { "2", "0.15", "0.15" }, values.Skip(6).Take(3));
             Assert.Equal("35", fromLdt[Array.FindIndex(fromLdt, line => line.StartsWith("TILT")) + 2].Split(' ')[2]);
+        }
+
+        [Fact]
+        public void IesWithOneValuePerLineGetsTheLampDataOnItsLines()
+        {
+            var lines = Encoding.ASCII.GetString(PhotometryFileTests.ReadExample("Sample.ies").BinaryContent).Split(new[] { "\r\n" }, StringSplitOptions.None).ToList();
+            var tilt = lines.IndexOf("TILT=NONE");
+            var values = lines[tilt + 1].Split(' ').Concat(lines[tilt + 2].Split(' ')).ToList();
+            lines.RemoveRange(tilt + 1, 2);
+            lines.InsertRange(tilt + 1, values);
+            ReplaceTheIesSource(new StructureFile(Encoding.ASCII.GetBytes(string.Join("\r\n", lines))));
+            var folder = PhotometryFileTests.NewFolder();
+            var exporter = new PhotometryExporter(_database);
+
+            Assert.Equal(1, exporter.ExportPhotometries(Ids("DL-200"), 0, folder, Manufacturer, PhotometryType.IES, rotateIES: false));
+
+            Assert.Empty(exporter.Errors);
+            var exported = System.IO.File.ReadAllLines(Path.Combine(folder, FileName("DL-200") + ".ies"));
+            Assert.Equal(new[] { "1", "2000" }, exported.Skip(Array.IndexOf(exported, "TILT=NONE") + 1).Take(2));
+            Assert.Equal("20", exported[Array.IndexOf(exported, "TILT=NONE") + 13]);
         }
 
         [Fact]
@@ -183,14 +214,7 @@ namespace Tests.PhotometryExport
         [Fact]
         public void UnreadablePhotometryEndsInErrorsAndTheOthersAreWritten()
         {
-            // Contents are cached by checksum, so the checksum changes with the bytes.
-            var broken = new StructureFile(Encoding.ASCII.GetBytes("not a photometry"));
-            var parameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
-            {
-                new OleDatabaseCommandParameter("Content", OleDbType.Binary, broken.BinaryContent),
-                new OleDatabaseCommandParameter("CheckSum", OleDbType.VarChar, broken.Checksum)
-            };
-            Query(dba => dba.ExecuteDBNonQuery("UPDATE FileContent SET BinaryContent = [Content:], CheckSum = [CheckSum:] WHERE ID IN (SELECT FileContentID FROM FileName WHERE Label = 'Sample.ies')", parameters));
+            ReplaceTheIesSource(new StructureFile(Encoding.ASCII.GetBytes("not a photometry")));
             var folder = PhotometryFileTests.NewFolder();
             var exporter = new PhotometryExporter(_database);
 

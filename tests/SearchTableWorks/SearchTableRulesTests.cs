@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using SearchTableWorks;
@@ -82,6 +83,18 @@ namespace Tests.SearchTableWorks
                 // A search entry compares by the column its value's type belongs to.
                 Assert.Equal(QueryResult.ok, manager.GetArticleNodeIdList(0, new SearchTableEntry(-1, 0, ProductParts.Article, SearchCategories.MountingHeight, 2.8, -1), out var byNumber));
                 Assert.Equal(3, byNumber.Count);
+                var culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    // Where the decimal separator is a comma, the number is compared the same.
+                    Assert.Equal(QueryResult.ok, manager.GetArticleNodeIdList(0, new SearchTableEntry(-1, 0, ProductParts.Article, SearchCategories.MountingHeight, 2.8, -1), out var byNumberInGerman));
+                    Assert.Equal(byNumber, byNumberInGerman);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
                 Assert.Equal(QueryResult.ok, manager.GetArticleNodeIdList(0, new SearchTableEntry(-1, 0, ProductParts.Article, SearchCategories.ArticleImage, (int)picture["Id"], -1), out var byId));
                 Assert.Equal(new[] { _ids["PL-300"] }, byId);
                 Assert.Equal(QueryResult.ok, manager.GetArticleNodeIdList(0, new SearchTableEntry(-1, 0, ProductParts.Article, SearchCategories.ArticleName, "2.8", -1), out var byText));
@@ -89,10 +102,12 @@ namespace Tests.SearchTableWorks
             }
         }
 
-        [Fact]
-        public void CancellingStopsTheBuildAfterTheArticleInProgress()
+        [Theory]
+        [InlineData(SearchTableType.Article)]
+        [InlineData(SearchTableType.Both)]
+        public void CancellingStopsTheBuildAfterTheArticleInProgress(SearchTableType type)
         {
-            using (var manager = new SearchTableManager(_path, string.Empty, SearchTableType.Article))
+            using (var manager = new SearchTableManager(_path, string.Empty, type))
             {
                 manager.OnProgressChanged += (sender, e) => manager.CancelSearchTableCreation();
                 var finished = Finish(manager, m => m.BuildSearchTableInDb(Languages, Infos, true, false), new InlineContext());
@@ -100,6 +115,25 @@ namespace Tests.SearchTableWorks
             }
 
             Assert.Single(Rows("1 = 1").Select(row => row["ArticleNodeId"]).Distinct());
+        }
+
+        [Fact]
+        public void ASearchDataTableGivesTheEntriesOfTheArticlesAsked()
+        {
+            using (var manager = new SearchTableManager(_path, string.Empty, SearchTableType.Article))
+            {
+                Assert.Equal(NonQueryResult.OK, Build(manager, Infos));
+            }
+            var table = new SearchDataTable(0, Query(_path, "SELECT * FROM SearchTable WHERE LanguageId = 0"));
+
+            Assert.Equal(QueryResult.Success, table.GetSearchTableEntries(new List<int> { _ids["PL-300"] }, out DataTable rows));
+            Assert.Contains("Panel PL-300", rows.Rows.Cast<DataRow>().Select(row => row["Value"]));
+            Assert.All(rows.Rows.Cast<DataRow>(), row => Assert.Equal(_ids["PL-300"], row["ArticleNodeId"]));
+            // No article asked, no entry.
+            Assert.Equal(QueryResult.Success, table.GetSearchTableEntries(new List<int>(), out rows));
+            Assert.Empty(rows.Rows);
+            Assert.Equal(QueryResult.Success, table.GetSearchTableEntries(new List<int>(), out List<SearchTableEntry> entries));
+            Assert.Empty(entries);
         }
 
         [Fact]

@@ -119,20 +119,24 @@ namespace Tests.StructureData
                 Assert.Equal("Downlight new", updated.GetName(0));
                 Assert.Equal(2000, updated.GetLampData().Single().Lamp.LampData.Flux);
 
-                // Saved where the day comes first, the time stamp keeps its day and month.
+                // Saved where the day comes first, the time stamp and the expiration date keep their
+                // day and month.
                 var culture = CultureInfo.CurrentCulture;
+                int third;
                 CultureInfo.CurrentCulture = new CultureInfo("de-DE");
                 try
                 {
                     var dated = NewLuminaire("DL-300", "Wall light", "Wandleuchte", lamp, ldt);
                     dated.TimeStamp = new DateTime(2024, 5, 12);
-                    dba.SaveSimpleLuminaire(dated, true);
+                    dated.ExpirationDate = new DateTime(2025, 3, 31);
+                    third = dba.SaveSimpleLuminaire(dated, true);
                 }
                 finally
                 {
                     CultureInfo.CurrentCulture = culture;
                 }
                 Assert.Equal(new DateTime(2024, 5, 12), Convert.ToDateTime(dba.ExecuteDBQuery("SELECT [TimeStamp] FROM Article WHERE InternalIdentifier = 'DL-300'").Rows[0][0], CultureInfo.InvariantCulture));
+                Assert.Equal(new DateTime(2025, 3, 31), dba.GetLuminaireUsingFileCache(third, 0).ExpirationDate);
             }
         }
 
@@ -149,6 +153,12 @@ namespace Tests.StructureData
                 Assert.Equal("LED 35W", read.GetName(English));
                 Assert.Equal("3000K", read.GetLampColor(0));
                 Assert.Equal(1, dba.GetLampList(0, true, false).Rows.Count);
+
+                // Updated without manufacturer, ILCOS, socket and gear type, it reads back with
+                // empty texts.
+                read.LampData.Manufacturer = read.LampData.ILCOS = read.LampData.SocketType = read.LampData.ControlGearType = null;
+                Assert.NotEqual(-1, dba.SaveLamp(read, false));
+                Assert.Equal(string.Empty, dba.GetLampUsingFileCache(lamp.ID, 0, true).LampData.Manufacturer);
 
                 Assert.True(dba.DeleteLamp(lamp.ID, true, true));
                 Assert.Equal(0, dba.GetLampList(0, true, false).Rows.Count);
@@ -230,7 +240,10 @@ namespace Tests.StructureData
             var dba = NewDba();
             using (new DbaConnectionScope(dba))
             {
-                int id = dba.SaveSimpleLuminaire(NewLuminaire("DL-1", "Downlight", "Einbauleuchte", SaveLamp(dba, "LED", 1000, 10), ExampleFile("Sample.ldt")), true);
+                var luminaire = NewLuminaire("DL-1", "Downlight", "Einbauleuchte", SaveLamp(dba, "LED", 1000, 10), ExampleFile("Sample.ldt"));
+                luminaire.MountingOptionalsNode = new MountingOptional();
+                luminaire.MountingOptionalsNode.Infos.Add(new Information("Ceiling or wall") { InformationTypeID = (int)InformationTypes.Name });
+                int id = dba.SaveSimpleLuminaire(luminaire, true);
                 var mounting = dba.GetLuminaireUsingFileCache(id, 0).MountingNode;
                 Assert.Equal(3, mounting.MountingType);
                 Assert.Equal(2.5, mounting.MountingHeight);
@@ -238,7 +251,31 @@ namespace Tests.StructureData
                 Assert.Equal(1, mounting.DialDefined);
                 Assert.Equal("Abgehängt", dba.GetMountingTypeName(mounting.MountingType, mounting.DialDefined, German));
                 Assert.Equal(StructureEnums.NodeTypes.Mounting, dba.GetSubNodes(id, true).Single(n => n.Id == mounting.ID).Type);
+                // A new group of optional mountings keeps its information.
+                Assert.Equal("Ceiling or wall", dba.ExecuteDBQuery("SELECT Information.Content FROM InformationLink INNER JOIN Information ON InformationLink.ChildID = Information.ID WHERE InformationLink.ParentID = " + luminaire.MountingOptionalsNode.ID).Rows.Cast<DataRow>().Single()[0]);
             }
+        }
+
+        [Fact]
+        public void AnArticleFileIsReadBackAndAFileOfAnotherTypeIsRefused()
+        {
+            var dba = NewDba();
+            var path = Path.Combine(Path.GetTempPath(), "article-" + Guid.NewGuid().ToString("N") + ".bin");
+            using (new DbaConnectionScope(dba))
+            {
+                int id = dba.SaveSimpleLuminaire(NewLuminaire("DL-1", "Downlight", "Einbauleuchte", SaveLamp(dba, "LED", 1000, 10), ExampleFile("Sample.ldt")), true);
+                ArticleDeSerializer.Write(dba.GetLuminaireUsingFileCache(id, 0), path);
+            }
+
+            var read = ArticleDeSerializer.Read(path);
+            Assert.Equal("Einbauleuchte", read.GetName(German));
+            Assert.Equal(1000, read.GetLampData().Single().Lamp.LampData.Flux);
+
+            using (var stream = System.IO.File.Create(path))
+            {
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new System.Collections.ArrayList { "not an article" });
+            }
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => ArticleDeSerializer.Read(path));
         }
 
         [Fact]

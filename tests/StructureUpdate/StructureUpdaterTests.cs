@@ -98,7 +98,8 @@ namespace Tests.StructureUpdate
                 "UPDATE _DatabaseStatus SET [Value] = '3.8.0.0' WHERE Property = 'MinRequiredDMTVersion'",
                 "UPDATE _DatabaseStatus SET [Value] = '20' WHERE Property = 'IncrementalDatabaseVersion'",
                 "DROP TABLE Spectrum",
-                "ALTER TABLE LampData DROP COLUMN MaintenanceType");
+                "ALTER TABLE LampData DROP COLUMN MaintenanceType",
+                "DROP INDEX [LS_AttributeValues.ArticleNodeID]");
             AddFaults(path);
 
             var updater = new DatabaseStructureUpdater();
@@ -121,8 +122,10 @@ namespace Tests.StructureUpdate
             Assert.Equal(new object[] { DBNull.Value, DBNull.Value, 90.0 }, colourRendering.ItemArray);
             Assert.Equal(3, Query(path, "SELECT ParentID FROM NodeLink WHERE ChildID = 700").Rows[0][0]);
             Assert.Equal(1, Query(path, "SELECT COUNT(*) FROM LS_Attribute WHERE AttributeID = 1300").Rows[0][0]);
-            // The LUMsearch tables were made again, attribute templates among them.
+            // The LUMsearch tables were made again, attribute templates among them, and the values
+            // are indexed by article.
             Assert.Equal(0, Query(path, "SELECT COUNT(*) FROM LS_AttributeTemplate").Rows[0][0]);
+            Assert.Equal(1, Query(path, "SELECT COUNT(*) FROM sqlite_master WHERE type = 'index' AND tbl_name = 'LS_AttributeValues'").Rows[0][0]);
             // The absolute LDT was written again with intensities that match the lamp flux.
             var ldt = (byte[])Query(path, "SELECT FileContent.BinaryContent FROM (Link INNER JOIN FileName ON Link.ChildID = FileName.ID) INNER JOIN FileContent ON FileName.FileContentID = FileContent.ID WHERE Link.ParentID = 800 AND Link.ChildTableNameID = 26").Rows[0][0];
             Assert.NotEqual(AbsoluteLdt(), ldt);

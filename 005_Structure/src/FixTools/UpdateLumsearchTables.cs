@@ -210,7 +210,7 @@ namespace Structure.FixTools
         /// <summary>
         /// Copies every attribute group and its display texts from the template into the emptied
         /// product tables, keeping the template's IDs unchanged so group references stay
-        /// consistent. Exceptions are swallowed here and never reach the error list.
+        /// consistent. An exception ends the copy and is added to the error list.
         /// </summary>
         private void UpdateLsGroupsTable(DBA productDatabaseAccess, DBA templateDba)
         {
@@ -259,8 +259,9 @@ namespace Structure.FixTools
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                _errors.Add(new ErrorItem(ex, "Exception occured in UpdateLsGroupsTable()."));
             }
             finally
             {
@@ -271,7 +272,8 @@ namespace Structure.FixTools
 
         /// <summary>
         /// Copies every attribute and its texts from the template, keeping template AttributeIDs;
-        /// MapLsAttributeValues depends on these rows being present. Exceptions are swallowed here.
+        /// MapLsAttributeValues depends on these rows being present. An exception ends the copy
+        /// and is added to the error list.
         /// </summary>
         private void UpdateLsAttributesTable(DBA productDatabaseAccess, DBA templateDba)
         {
@@ -329,8 +331,9 @@ namespace Structure.FixTools
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                _errors.Add(new ErrorItem(ex, "Exception occured in UpdateLsAttributesTable()."));
             }
             finally
             {
@@ -368,19 +371,21 @@ namespace Structure.FixTools
                     var newAttributeId = Convert.ToInt32(attributeDataTable.Rows[0][0]);
 
                     // Unchanged IDs need no update; the WHERE on both article and old ID touches
-                    // only that article's rows for the attribute.
+                    // only that article's rows for the attribute. The new ID is written negated, so
+                    // that a row already moved is not matched again where another old ID equals it.
                     if (newAttributeId != attributeId)
                     {
                         const string updateAttributeId = "UPDATE LS_AttributeValues SET AttributeID = [NewAttributeId:] WHERE ArticleNodeID = [ArticleNodeID:] AND AttributeID = [OldAttributeID:];";
                         var updateAttributeIdParameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
                         {
-                            new OleDatabaseCommandParameter("[NewAttributeId:]", OleDbType.Integer, newAttributeId),
+                            new OleDatabaseCommandParameter("[NewAttributeId:]", OleDbType.Integer, -newAttributeId),
                             new OleDatabaseCommandParameter("[ArticleNodeID:]", OleDbType.Integer, articleId),
                             new OleDatabaseCommandParameter("[OldAttributeID:]", OleDbType.Integer, attributeId)
                         };
                         productDba.ExecuteDBNonQuery(updateAttributeId, updateAttributeIdParameters);
                     }
                 }
+                productDba.ExecuteDBNonQuery("UPDATE LS_AttributeValues SET AttributeID = -AttributeID WHERE AttributeID < 0;");
             }
             catch (Exception ex)
             {
@@ -403,6 +408,7 @@ namespace Structure.FixTools
             var success = false;
             try
             {
+                productDatabaseAccess.OpenDBConnection();
                 if (!CheckIfIndexExists(productDatabaseAccess, "ArticleNodeID", "LS_AttributeValues"))
                 {
                     const string createIndexCommand = "CREATE INDEX ArticleNodeID ON LS_AttributeValues (ArticleNodeID);";

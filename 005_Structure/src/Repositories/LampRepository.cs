@@ -233,14 +233,13 @@ namespace Structure.Repositories
             parameters.Add(new OleDatabaseCommandParameter("LifeTime", OleDbType.Double, lampData.LifeTime));
             parameters.Add(new OleDatabaseCommandParameter("CIELampTypeID", OleDbType.Integer, lampData.CIELampType));
             parameters.Add(new OleDatabaseCommandParameter("EmergencyBallastLumenFactor", OleDbType.Double, lampData.EmergencyBallastLumenFactor));
-            // Unlike SaveLampData, the string fields here are passed without turning null into an
-            // empty string, so null values reach the UPDATE unchanged. Only ZVEI and EnergyLabel
-            // are defaulted.
-            parameters.Add(new OleDatabaseCommandParameter("Manufacturer", OleDbType.VarWChar, lampData.Manufacturer));
-            parameters.Add(new OleDatabaseCommandParameter("ILCOS", OleDbType.VarWChar, lampData.ILCOS));
+            // As in SaveLampData, a null manufacturer, ILCOS, socket or gear type is stored as an
+            // empty string, which GetLampData reads back as a string.
+            parameters.Add(new OleDatabaseCommandParameter("Manufacturer", OleDbType.VarWChar, lampData.Manufacturer ?? string.Empty));
+            parameters.Add(new OleDatabaseCommandParameter("ILCOS", OleDbType.VarWChar, lampData.ILCOS ?? string.Empty));
             parameters.Add(new OleDatabaseCommandParameter("Voltage", OleDbType.Double, lampData.Voltage));
-            parameters.Add(new OleDatabaseCommandParameter("Socket", OleDbType.VarWChar, lampData.SocketType));
-            parameters.Add(new OleDatabaseCommandParameter("ControlGearType", OleDbType.VarWChar, lampData.ControlGearType));
+            parameters.Add(new OleDatabaseCommandParameter("Socket", OleDbType.VarWChar, lampData.SocketType ?? string.Empty));
+            parameters.Add(new OleDatabaseCommandParameter("ControlGearType", OleDbType.VarWChar, lampData.ControlGearType ?? string.Empty));
             // Unlike SaveLampData, this passes a DateTime typed as OleDbType.Date, not a string
             // typed as DBTimeStamp.
             parameters.Add(new OleDatabaseCommandParameter("LastModified", OleDbType.Date, DateTime.UtcNow));

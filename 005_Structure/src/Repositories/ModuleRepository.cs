@@ -32,6 +32,8 @@ namespace Structure.Repositories
                 // links, geometries and channels are then written in one unit, and no module ID
                 // exists outside it.
                 this.BeginTransaction();
+                try
+                {
                 //create a node in the database and set the module's new ID
                 module.ID = structRep.CreateNewNode(module.NodeType, module.NodeSubType, String.Empty, true);
 
@@ -68,11 +70,19 @@ namespace Structure.Repositories
                 }
                 this.EndTransaction();
                 return module.ID;
+                }
+                catch
+                {
+                    this.RollBackTransaction();
+                    throw;
+                }
             }
             //edit module if modified
             else 
             {
                 BeginTransaction();
+                try
+                {
 
                 // Update languageDependent info links.
                 structRep.DeleteAllLangDepInfoLinks(module.ID, true);
@@ -106,6 +116,12 @@ namespace Structure.Repositories
                 structRep.CleanUpDatabase(true);
                 EndTransaction();
                 return module.ID;
+                }
+                catch
+                {
+                    RollBackTransaction();
+                    throw;
+                }
             }
         
         }

@@ -46,11 +46,12 @@ namespace Structure.Repositories
             var repo = Locator.Resolve<StructureRepository>();
 
             // -1 marks a group that has not been saved yet. The new node ID is written back to
-            // mountOpt.ID once its children are linked.
+            // mountOpt.ID before its infos and names are linked to it.
             if (mountOpt.ID == -1)
             {
                 var mountOptNodeID = repo.CreateNewNode((int) StructureEnums.NodeTypes.MountingOptionals, 0, String.Empty,
                     transaction);
+                mountOpt.ID = mountOptNodeID;
                 for (int i = 0; i < mountOpt.Mountings.Count; i++)
                 {
                     // SaveMounting creates child mountings that are still at -1 and updates the
@@ -60,7 +61,6 @@ namespace Structure.Repositories
                 }
                 repo.SaveInformationList(mountOpt, transaction);
                 repo.SaveLangDepInfoList(mountOpt, transaction);
-                mountOpt.ID = mountOptNodeID;
                 return mountOptNodeID;
             }
             else //update
