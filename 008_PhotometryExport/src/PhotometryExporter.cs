@@ -3209,8 +3209,8 @@ namespace PhotometryExport
             }
             if ((dataItem.Rotation.Y % 180) == 90)
             {
-                var temp = dataItemY;
-                dataItemY = dataItemZ;
+                var temp = dataItemX;
+                dataItemX = dataItemZ;
                 dataItemZ = temp;
             }
             return new Tuple<double, double, double>(dataItemX, dataItemY, dataItemZ);
@@ -3236,8 +3236,8 @@ namespace PhotometryExport
             if ((leo.Rotation.Y % 180) == 90)
             {
                 var temp = leoX;
-                leoX = leoY;
-                leoY = temp;
+                leoX = leoZ;
+                leoZ = temp;
             }
             return new Tuple<double, double, double>(leoX, leoY, leoZ);
         }

@@ -147,6 +147,9 @@ namespace Tests.StructureData
             using (new DbaConnectionScope(dba))
             {
                 var lamp = SaveLamp(dba, "LED 35W", 3500, 35);
+                // A link to a missing maintenance-factor row does not stop the lamp from saving
+                // again below.
+                dba.CreateLink(lamp.ID, TableNames.Node, 999, TableNames.LampMF);
                 var read = dba.GetLampUsingFileCache(lamp.ID, 0, true);
                 Assert.Equal(3500, read.LampData.Flux);
                 Assert.Equal(35, read.LampData.Power);

@@ -1356,10 +1356,12 @@ namespace Structure.Repositories
             for (i = 0; i <= cnt - 1; i++)
             {
                 int lampMFID = Convert.ToInt32(resultTable.Rows[i]["ChildID"]);
-                // GetLampMF returns null for a dangling link, so the list can contain null
-                // entries.
+                // GetLampMF returns null for a dangling link, which is left out of the list.
                 LampMF lampMF = GetLampMF(lampMFID, transaction);
-                result.Add(lampMF);
+                if (lampMF != null)
+                {
+                    result.Add(lampMF);
+                }
             }
 
             return result;
